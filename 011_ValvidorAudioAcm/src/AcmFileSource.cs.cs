@@ -1,0 +1,51 @@
+using System;
+using Valvidor.Utils;
+
+namespace Valvidor.Audio.Acm
+    {
+    /// <summary>
+    /// Streams audio from a file starting at a fixed data offset, so a converter can read it and
+    /// rewind to the start of the audio rather than the start of the file.
+    /// </summary>
+    public class AcmFileSource : AcmDataSource
+        {
+        private string m_filename = null;
+        private long m_data_position;
+        private OsFileReader m_reader = null;
+
+        public AcmFileSource()
+            {
+            m_reader = new OsFileReader();
+            }
+
+        public bool Open(string name,
+            long pos)
+            {
+            m_filename = name;
+            // Kept even when opening fails, so Rewind always seeks back to this offset.
+            m_data_position = pos;
+            if (!m_reader.Open(name))
+                {
+                return false;
+                }
+            return m_reader.Seek(pos, OsFileReader.SeekType.ST_BEGIN);
+            }
+
+        public override bool Read(IntPtr ptr, 
+            int requested,
+            out int actual)
+            {
+            return m_reader.ReadData(ptr, requested, out actual);
+            }
+
+        public override bool Rewind()
+            {
+            return m_reader.Seek(m_data_position, OsFileReader.SeekType.ST_BEGIN);
+            }
+
+        public long FilePosition
+            {
+            get { return m_reader.Position; }
+            }
+        }
+    }
