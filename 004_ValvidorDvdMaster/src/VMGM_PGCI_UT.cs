@@ -63,8 +63,8 @@ namespace Valvidor.DvdMaster
             m_language_units = new VMGM_PGCI_UT_Language_Unit[m_number_of_language_units];
             for (int index = 0; index < m_number_of_language_units; index++)
             {
-                // Each unit moves the shared offset, so unit records must be parsed in order. A
-                // unit that parses its menus can move the offset elsewhere, though.
+                // Each unit pointer moves the shared offset by 8, so unit records must be parsed
+                // in order.
                 VMGM_PGCI_UT_Language_Unit unit = new VMGM_PGCI_UT_Language_Unit(data, ref offset);
                 m_language_units[index] = unit;
             } // for (int index = 0; index < m_number_of_language_units; index++)

@@ -59,25 +59,24 @@ namespace Valvidor.DvdMaster
             m_language_code_ext = data[offset++]; // zero
             m_menu_existance_flag = data[offset++];
             m_language_unit_start = ExtractUInt4(data, ref offset);
-            m_number_of_menus = ExtractUInt2(data, ref offset);
-            m_address_of_last_byte = ExtractUInt4(data, ref offset);
-            // Menus are parsed only when the start offset falls inside data. Otherwise m_menus
-            // stays null and the indexer throws.
-            if (m_language_unit_start < data.GetLength(0))
+            // Menus are parsed only when the unit's 8-byte header falls inside data. Otherwise
+            // m_menus stays null and the indexer throws.
+            if (m_language_unit_start + 8 <= data.GetLength(0))
             {
+                // The unit start is an index into this same data array. The unit is read through
+                // its own offset, so the caller's shared offset stays at the next 8-byte pointer.
+                int unit = (int)m_language_unit_start;
+                m_number_of_menus = ExtractUInt2(data, ref unit);
+                unit += 2; // reserved[2]
+                m_address_of_last_byte = ExtractUInt4(data, ref unit);
                 m_menus = new VMGM_PGCI_UT_Language_Unit_Menu[m_number_of_menus];
-                // The unit start is treated as an index into this same data array. This moves the
-                // caller's shared offset to the menu area, so the next unit record in the
-                // VMGM_PGCI_UT loop is read from wherever the menus ended, not from the next
-                // 12-byte slot.
-                offset = (int)m_language_unit_start;
                 for (int index = 0; index < m_number_of_menus; index++)
                 {
                     // Each menu record is 8 bytes, so n menus move the offset by 8*n. A count that
                     // reaches past the array throws.
-                    m_menus[index] = new VMGM_PGCI_UT_Language_Unit_Menu(data, ref offset);
+                    m_menus[index] = new VMGM_PGCI_UT_Language_Unit_Menu(data, ref unit);
                 } // for (int index = 0; index < m_number_of_menus; index++)
-            } // if (m_language_unit_start < data.GetLength(0))
+            } // if (m_language_unit_start + 8 <= data.GetLength(0))
         } // VMGM_PGCI_UT_Language_Unit()
 
         #endregion

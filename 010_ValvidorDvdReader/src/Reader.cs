@@ -127,8 +127,12 @@ namespace Valvidor.DvdReader
             }
 
             // The unit count is a big-endian 16-bit value at the start of the table; ReadByte
-            // returns -1 at end of file, which this expression does not check.
+            // returns -1 at end of file, which makes n negative.
             int n = strm.ReadByte() << 8 | strm.ReadByte();
+            if (n < 0)
+            {
+                return false;
+            }
 
             if (strm.Seek(offset, SeekOrigin.Begin) != offset)
             {
