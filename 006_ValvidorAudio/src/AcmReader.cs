@@ -4,7 +4,6 @@ using System.Runtime.InteropServices;
 using System.IO;
 using System.ComponentModel;
 using Valvidor.Logging;
-using Valvidor.Audio.WindowsMedia;
 using WaveFormat = Valvidor.Audio.Acm.AcmInterface.WaveFormat;
 
 namespace Valvidor.Audio
@@ -140,7 +139,7 @@ namespace Valvidor.Audio
         {
             // open the source file
             m_source = new AcmFileSource();
-            if (!m_source.Open(m_filename, m_header_reader.AudioDataPosition))
+            if (!m_source.Open(m_filename, m_header_reader.AudioDataPosition, m_header_reader.AudioDataEnd))
             {
                 return false;
             }

@@ -1,9 +1,7 @@
 using System;
-using Valvidor.Utils;
 using Valvidor.Logging;
 using System.ComponentModel;
 using Valvidor.Audio.Acm;
-using Valvidor.Audio.WindowsMedia;
 
 namespace Valvidor.Audio
 {

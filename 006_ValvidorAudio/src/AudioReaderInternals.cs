@@ -11,6 +11,7 @@ namespace Valvidor.Audio
     {
         protected string m_file_type_string;
         protected long m_audio_data_position;
+        protected long m_audio_data_end = long.MaxValue;
         protected byte[] m_data_format;
         protected uint m_buffer_size;
         protected AcmManager m_acm_manager;
@@ -26,6 +27,7 @@ namespace Valvidor.Audio
         public abstract void ReadHeader(string filename);
 
         public long AudioDataPosition { get { return m_audio_data_position; } }
+        public long AudioDataEnd { get { return m_audio_data_end; } }
         public byte[] DataFormat { get { return m_data_format; } }
         public uint BufferSize { get { return m_buffer_size; } }
         public string FileTypeString { get { return m_file_type_string; } }
@@ -240,8 +242,9 @@ namespace Valvidor.Audio
                 instrm.Seek(size, SeekOrigin.Current);
             } while ( true );
 
-            // record the data position
+            // record the data position, and where the data record ends
             m_audio_data_position = instrm.Position;
+            m_audio_data_end = m_audio_data_position + size;
         }
 
         private static uint m_fmt_tag = 0x20746d66;

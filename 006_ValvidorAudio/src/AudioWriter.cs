@@ -48,7 +48,10 @@ namespace Valvidor.Audio
                 );
 
             // create data format
-            ProbeFile(filename, instrm);
+            if (!ProbeFile(filename, instrm))
+            {
+                throw new InvalidFileFormat(filename, "invalid MP3 file, no MPEG layer 3 frame found");
+            }
 
             // save audio data position
             m_audio_data_position = instrm.Position;
@@ -235,7 +238,7 @@ namespace Valvidor.Audio
                             return false;
                         }
 
-                        if (ch == 0xfb)
+                        if ((ch & 0xe6) == 0xe2)
                         {
                             // second byte of mpeg header, backup to the first
                             strm.Seek(-2, SeekOrigin.Current);

@@ -11,6 +11,7 @@ namespace Valvidor.Audio.Acm
         {
         private string m_filename = null;
         private long m_data_position;
+        private long m_data_end;
         private OsFileReader m_reader = null;
 
         public AcmFileSource()
@@ -19,9 +20,11 @@ namespace Valvidor.Audio.Acm
             }
 
         public bool Open(string name,
-            long pos)
+            long pos,
+            long end = long.MaxValue)
             {
             m_filename = name;
+            m_data_end = end;
             // Kept even when opening fails, so Rewind always seeks back to this offset.
             m_data_position = pos;
             if (!m_reader.Open(name))
@@ -35,6 +38,8 @@ namespace Valvidor.Audio.Acm
             int requested,
             out int actual)
             {
+            // Nothing past the end of the audio data is read.
+            requested = (int)Math.Min(requested, Math.Max(0, m_data_end - m_reader.Position));
             return m_reader.ReadData(ptr, requested, out actual);
             }
 
