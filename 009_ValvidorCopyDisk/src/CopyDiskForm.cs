@@ -769,7 +769,7 @@ namespace Valvidor.CopyDisk
 				return null;
 			}
 
-			Device.CommandStatus status = drv.Device.ReadDiskInformation(ref info);
+			Device.CommandStatus status = drv.Device.ReadDiskInformation(out info);
 
 			if (status != Device.CommandStatus.Good)
 			{

@@ -39,7 +39,7 @@ namespace Valvidor.Burner.CD
 			Valvidor.Scsi.DiskInformation info = new Valvidor.Scsi.DiskInformation();
 			// If the disk information cannot be read, the method returns early and the erase box
 			// keeps its designer state and is never initialised from the options.
-			if (m_drive.Device.ReadDiskInformation(ref info) != Valvidor.Scsi.Device.CommandStatus.Success)
+			if (m_drive.Device.ReadDiskInformation(out info) != Valvidor.Scsi.Device.CommandStatus.Success)
 			{
 				DescText.Text = "Error reading the disk in this drive";
 				return;
