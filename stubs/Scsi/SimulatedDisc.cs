@@ -94,6 +94,11 @@ namespace Valvidor.Scsi
             {
                 Load();
             }
+            else if (Profile == 0x12)
+            {
+                // DVD-RAM discs come formatted.
+                Format(m_capacity);
+            }
         }
 
         /// <summary>
@@ -295,6 +300,18 @@ namespace Valvidor.Scsi
                     fs.SetLength(0);
                 }
             }
+        }
+
+        /// <summary>
+        /// Makes the disc a formatted random-writable one of size blocks: one closed session
+        /// holding one track over all of it.
+        /// </summary>
+        public void Format(int size)
+        {
+            Formatted = size;
+            AddTrack(0, 0, size, false).Open = false;
+            ClosedSessions = 1;
+            Status = StatusComplete;
         }
 
         /// <summary>
