@@ -654,7 +654,7 @@ namespace Valvidor.Scsi
             byte[] cdb = new byte[10];
             cdb[0] = 0x43;
             cdb[2] = format;
-            byte[] buf = new byte[4096];
+            byte[] buf = new byte[65534];
             ByteOrder.Put16(cdb, 7, buf.Length);
             CommandStatus st = SendCommand(cdb, WinDev.DataDirection.In, buf);
             int length = (st == CommandStatus.Success) ? Math.Min(buf.Length, ByteOrder.Get16(buf, 0) + 2) : 0;
