@@ -13,25 +13,29 @@ namespace Valvidor.Controls
     public class TextProgressBar : System.Windows.Forms.Control
     {
         /// <summary>
-        /// Striped draws separate blocks of StripeWidth pixels with StripeSpacing gaps; Solid draws
-        /// one continuous block.
+        /// Striped draws separate blocks of StripeWidth pixels with StripeSpacing gaps; the other
+        /// modes draw one continuous block.
         /// </summary>
         public enum DrawingMode
         {
             Striped,
-            Solid
+            Solid,
+            SoftGradient,
+            Gradient,
+            RaisedDark
         }
 
         /// <summary>
         /// HalfGradient splits the bar across its thickness into two mirrored gradients,
         /// FullGradient uses one light-to-dark gradient, and Solid fills with BarInnerColorDark
-        /// only.
+        /// only. LightGradient is painted as HalfGradient.
         /// </summary>
         public enum PaintingMode
         {
             HalfGradient,
             FullGradient,
-            Solid
+            Solid,
+            LightGradient
         }
 
         private Color m_text;

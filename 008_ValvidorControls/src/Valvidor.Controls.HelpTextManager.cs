@@ -78,15 +78,15 @@ namespace Valvidor.Controls
                     while (r.Read())
                     {
                         // only look as elements that aren't blank spaces
-                        if(r.NodeType == XmlNodeType.Element)
+                        while(r.NodeType == XmlNodeType.Element && (r.LocalName == "HelpTag" || r.LocalName == "HelpText"))
                         {
                             var type = r.SchemaInfo;
                             // A HelpTag sets the key for the HelpText elements that follow; a
                             // repeated tag overwrites the earlier text.
                             if (r.LocalName == "HelpTag")
                             {
-                                // ReadElementString moves the reader past the element, so the next
-                                // Read continues from the following node.
+                                // ReadElementString leaves the reader on the node after the element,
+                                // which the while above looks at before the next Read.
                                 tag = r.ReadElementString();
                             }
                             else if (r.LocalName == "HelpText")
