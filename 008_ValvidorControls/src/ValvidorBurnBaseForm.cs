@@ -40,8 +40,8 @@ namespace Valvidor.Controls
 
         #region Protected Members
 
-        protected Logger m_logger;
-        protected MemorySink m_memorysink;
+        protected internal Logger m_logger;
+        protected internal MemorySink m_memorysink;
 
         #endregion
 

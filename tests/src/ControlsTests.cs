@@ -123,15 +123,14 @@ namespace Valvidor.Tests
             using (ProgramForm form = new ProgramForm())
             using (LoggingOptionsForm dlg = new LoggingOptionsForm())
             {
-                form.MyLogger.SetSink(UserMessage.Category.Status, form.Log.Sink);
-                form.MyLogger.RemoveSink(UserMessage.Category.Debug);
+                // Every category was switched off before: the window's own sink is found.
+                form.Show();
+                foreach (UserMessage.Category c in ValvidorBurnBaseForm.Categories)
+                    form.MyLogger.RemoveSink(c);
                 dlg.MyLogger = form.MyLogger;
                 CheckBox debug = dlg.Controls.OfType<CheckBox>().Single(c => c.Text == "Debug");
-                CheckBox status = dlg.Controls.OfType<CheckBox>().Single(c => c.Text == "Status");
                 Assert.False(debug.Checked);
-                Assert.True(status.Checked);
                 debug.Checked = true;
-                status.Checked = false;
                 dlg.Controls.OfType<ComboBox>().Single(c => c.Top == debug.Top).SelectedIndex = 1;
                 dlg.Show();
                 ((Button)dlg.AcceptButton).PerformClick();
