@@ -339,6 +339,7 @@ namespace Valvidor.BurnIso
       // Initialize Timer for UI Updates
 
       m_timer = new System.Windows.Forms.Timer();
+      m_timer.Tick += new EventHandler(TimerTickHandler);
 
       // If they gave us an argument (generally expected to be a file name), select the file
 
@@ -490,7 +491,6 @@ namespace Valvidor.BurnIso
           else
           {
             m_drive = new Drive(m_device);
-            m_options = m_drive.GetDefaultBurnOptions();
           }
         }
 
@@ -508,6 +508,8 @@ namespace Valvidor.BurnIso
             m_drive = null;
             m_device = null;
           }
+          else
+            m_options = m_drive.GetDefaultBurnOptions();
         }
       }
 
@@ -582,6 +584,9 @@ namespace Valvidor.BurnIso
         message = "The burn operation failed - " + status.Message;
       }
 
+      // The media events of the burn's own eject came while it ran and were ignored.
+      InitializeToSelection();
+
       MessageBox.Show(message, caption, MessageBoxButtons.OK, icon);
     }
 
@@ -601,7 +606,7 @@ namespace Valvidor.BurnIso
       // erase.
       if (param is bool && ((bool)param))
       {
-        m_drive.Erase(Drive.EraseType.Quick);
+        status = m_drive.Erase(Drive.EraseType.Quick);
       }
 
       // The path is the one captured at click time; later edits to the text box do not affect this
@@ -610,8 +615,8 @@ namespace Valvidor.BurnIso
 
       // The division truncates, so a trailing partial sector is not counted; for example, a
       // 4097-byte file counts as 2 sectors of 2048 bytes. The comparison is strict, so an image
-      // that exactly equals the capacity is refused.
-      if ((fi.Length / 2048) < m_drive.WritableCapacityInSectors)
+      // that exactly equals the capacity is refused. After a failed erase nothing is burned.
+      if (status == null && (fi.Length / 2048) < m_drive.WritableCapacityInSectors)
       {
         DiskBurnImage image = new DiskBurnImage(m_logger);
         FileDataSource source = new FileDataSource(m_isofile);
@@ -628,7 +633,7 @@ namespace Valvidor.BurnIso
           m_drive.EjectDisk();
         }
       }
-      else
+      else if (status == null)
       {
         string s = "the image selected '" + m_isofile + "' is larger than the writable space on the disk (";
         s = s + m_drive.WritableCapacityInSectors.ToString() + " sectors)";
@@ -724,7 +729,6 @@ namespace Valvidor.BurnIso
       m_start = DateTime.Now;
 
       m_timer.Interval = 1000;
-      m_timer.Tick += new EventHandler(TimerTickHandler);
       m_timer.Tag = this;
       m_timer.Start();
     }
@@ -761,7 +765,7 @@ namespace Valvidor.BurnIso
         TimeSpan diff = DateTime.Now - m_start;
 
         // Seconds are padded to two digits, so 65 seconds shows as "1:05".
-        this.ElapsedTime.Text = "Elapsed Time: " + diff.Minutes.ToString() + ":" + diff.Seconds.ToString("D2");
+        this.ElapsedTime.Text = "Elapsed Time: " + ((int)diff.TotalMinutes).ToString() + ":" + diff.Seconds.ToString("D2");
 
         // A length of zero means there is no buffer figure yet, and it is never used as the bar's
         // Maximum.

@@ -7,13 +7,14 @@ using System.Reflection;
 using System.Windows.Forms;
 using Microsoft.Win32;
 using Valvidor.Logging;
+using Valvidor.Scsi;
 
 namespace Valvidor.Controls
 {
     /// <summary>
     /// The base of every program's window: a logger whose shown categories and levels are
     /// restored from the last run, a log file, the startup settings all programs share and the
-    /// fonts Author stores for the others.
+    /// fonts Author stores for the others; media changes in the drives reach it on the UI thread.
     /// </summary>
     public class ValvidorBurnBaseForm : Form
     {
@@ -61,6 +62,7 @@ namespace Valvidor.Controls
                     m_logger.SetLevel(c, level);
             }
             m_logger.LogFile = new FileSink(Path.Combine(Path.GetTempPath(), GetType().Assembly.GetName().Name + ".log"));
+            WinDev.MediaChanged += WinDev_MediaChanged;
         }
 
         #endregion
@@ -200,9 +202,30 @@ namespace Valvidor.Controls
             }
         }
 
+        protected override void Dispose(bool disposing)
+        {
+            WinDev.MediaChanged -= WinDev_MediaChanged;
+            base.Dispose(disposing);
+        }
+
         #endregion
 
         #region Private Methods
+
+        /// <summary>
+        /// A disc left or came into a drive (raised on the thread that ejected): handed on to the
+        /// UI thread in the order it came. Before the window has its handle there is nothing
+        /// shown to bring up to date, and the notice is dropped.
+        /// </summary>
+        private void WinDev_MediaChanged(object sender, MediaChangeEventArgs args)
+        {
+            if (!IsHandleCreated)
+                return;
+            if (args.Change == WinDev.MediaChangeType.Removed)
+                BeginInvoke(new MethodInvoker(OnMediaRemoved));
+            else
+                BeginInvoke(new MethodInvoker(OnMediaArrived));
+        }
 
         /// <summary>
         /// A font that cannot be read back, or none stored, gives def.
