@@ -305,9 +305,9 @@ namespace Valvidor.Isofs
 				}
 			}
 
-			// Duplicates are checked against the local path, and a duplicate is skipped by
+			// Duplicates are checked against the local name, and a duplicate is skipped by
 			// returning null.
-			if(root.Contains(DiskImageElement.NameType.Local,local))
+			if(root.Contains(DiskImageElement.NameType.Local,System.IO.Path.GetFileName(local)))
 				{
 				return null;
 				}

@@ -429,17 +429,20 @@ namespace Valvidor.Isofs
         /// <returns>name</returns>
         protected String ExtractVersion(String name, out int version)
         {
-            // The returned string still holds the ";n" suffix; only the version is split out.
+            // The ";n" suffix is split off the returned string; with no ';', or a non-numeric
+            // version, the version is 1.
             String s = name;
 
             /* get the version number first */
             int ver_delim = name.IndexOf(';');
-            // With no ';', IndexOf gives -1, so the whole name is parsed and a non-numeric name
-            // falls back to version 1.
-            String vernum = name.Substring(ver_delim + 1);
+            String vernum = ver_delim == -1 ? String.Empty : name.Substring(ver_delim + 1);
             if (!Int32.TryParse(vernum, out version))
             {
                 version = 1;
+            }
+            if (ver_delim != -1)
+            {
+                s = name.Substring(0, ver_delim);
             }
 
             return s;
@@ -558,16 +561,19 @@ namespace Valvidor.Isofs
                 {
                     if (filename.Length + ext.Length <= settings.MaximumTotalNameLength || settings.MaximumTotalNameLength == 0)
                     {
-                        /* name is ok */
-                        return true;
+                        /* name is ok, unless another element of this directory has it */
+                        if (Parent.Find(type, filename + "." + ext + ";" + ver.ToString(), true) == null)
+                        {
+                            return true;
+                        }
                     }
                 }
             }
 
             /* make name shortenned according to settings */
-            if (ext.Length > settings.MaximumFileNameLength && settings.MaximumFileNameLength != 0)
+            if (ext.Length > settings.MaximumFileExtensionLength && settings.MaximumFileExtensionLength != 0)
             {
-                ext = ext.Substring(0, settings.MaximumFileNameLength);
+                ext = ext.Substring(0, settings.MaximumFileExtensionLength);
             }
             // Truncating by the per-name limit takes precedence over fitting name plus extension
             // into the total limit.
@@ -581,8 +587,13 @@ namespace Valvidor.Isofs
                 filename = filename.Substring(0, settings.MaximumTotalNameLength - ext.Length);
             }
 
-            /* remove the end three chars to allow an index to be placed there */
-            filename = filename.Substring(0, filename.Length - 3);
+            /* remove the end chars needed to allow a three digit index to be placed there */
+            int limit = settings.MaximumFileNameLength != 0 ? settings.MaximumFileNameLength : filename.Length + 3;
+            if (settings.MaximumTotalNameLength != 0)
+            {
+                limit = Math.Min(limit, settings.MaximumTotalNameLength - ext.Length);
+            }
+            filename = filename.Substring(0, Math.Max(0, Math.Min(filename.Length, limit - 3)));
 
             /* try to find a valid name (only 999 files allowed) */
             string save = filename;

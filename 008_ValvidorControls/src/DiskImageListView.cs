@@ -58,7 +58,7 @@ namespace Valvidor.Controls
             this.AllowDrop = true;
 
             // set up the initial name type of display
-            m_nametype = DiskImageElement.NameType.ISO;
+            m_nametype = DiskImageElement.NameType.ISO9660;
 
             // no disable items yet
             DisableControls = new List<System.Windows.Forms.Control>();
@@ -378,7 +378,7 @@ namespace Valvidor.Controls
             // Only a list of dropped file system paths is handled; any other drag data gives null
             // and nothing happens.
             base.OnDragDrop(drgevent);
-            Object o = drgevent.Data.GetData("FileNameW", true);
+            Object o = drgevent.Data.GetData(DataFormats.FileDrop, true);
             string[] source_names = (string[])o;
 
             // nothing usable was dropped
@@ -411,9 +411,9 @@ namespace Valvidor.Controls
                 {
                     // it is a file
                     string name = Path.GetFileName(s);
-                    // The image path is built with '/' from the destination's path in the current
-                    // name style.
-                    string dest_path = dest_dir.GetPath(m_nametype) + "/" + name;
+                    // The image path is built with '/' from the destination's path in local names,
+                    // which the image looks it up by.
+                    string dest_path = dest_dir.GetPath(DiskImageElement.NameType.Local) + "/" + name;
                     try
                     {
                         m_image.Add(dest_path, s);
@@ -428,7 +428,7 @@ namespace Valvidor.Controls
                 {
                     // add the directory
                     string name = Path.GetFileName(s);
-                    string dest_path = dest_dir.GetPath(m_nametype) + "/" + name;
+                    string dest_path = dest_dir.GetPath(DiskImageElement.NameType.Local) + "/" + name;
                     try
                     {
                         m_image.Add(dest_path, s);
