@@ -33,11 +33,6 @@ namespace Valvidor.Isofs
 		protected abstract DateTime AttributeDate(DiskImageCreator creator);
 		#endregion
 
-		public override bool UpdateLayout(DiskImageCreator creator,DiskInfo info)
-			{
-			info.CurrentBlock += 1;
-			return true;
-			}
 		public override bool Write(DiskImageCreator creator,DiskInfo info,IsoWriteStream strm)
 			{
 			byte[] buff = new byte[0];

@@ -6,11 +6,6 @@ namespace Valvidor.Isofs
 	/// </summary>
 	class LogicalVolumeIntegrityDescriptorTask : UdfDescriptorTask
 		{
-		public override bool UpdateLayout(DiskImageCreator creator,DiskInfo info)
-			{
-			info.CurrentBlock += 1;
-			return true;
-			}
 		public override bool Write(DiskImageCreator creator,DiskInfo info,IsoWriteStream strm)
 			{
 			byte[] buff = new byte[0];

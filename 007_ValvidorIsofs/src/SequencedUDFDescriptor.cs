@@ -10,11 +10,5 @@ namespace Valvidor.Isofs
 			{
 			VolumeDescriptorSequenceNumber = seqno;
 			}
-
-		public override bool UpdateLayout(DiskImageCreator creator,DiskInfo info)
-			{
-			info.CurrentBlock += 1;
-			return true;
-			}
 		}
 	}
