@@ -598,12 +598,7 @@ namespace Valvidor.Burner
 			// Add the CDText 'track' if it exists, and save the info
 			if (HasCDText && IsDiskPureAudio)
 			{
-				// The source is created once and reused, so later calls keep the cdtext_start of
-				// the first call.
-				if (m_cdtext_source == null)
-				{
-					m_cdtext_source = new CDTextDataSource(this, cdtext_start);
-				}
+				m_cdtext_source = new CDTextDataSource(this, cdtext_start);
 
 				TrackBurnImage t = new TrackBurnImage(TrackBurnImage.TrackType.CDText, m_cdtext_source);
 				gen.AddSource("cdtext", t, cdtext_start, m_cdtext_source.SectorCount);

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Collections;
 
 using Valvidor.Logging;
-using Valvidor.Hardware;
 using Valvidor.Scsi;
 using System.Windows.Forms;
 

@@ -660,7 +660,7 @@ namespace Valvidor.Burner.CD
 
             DataGenerator dgen = new DataGenerator(MyLogger, 64, MyDevice.MaximumTransferLength);
 
-            byte[] cue_sheet = d.CreateCueSheet(session_number, out dgen, last_session_start_address);
+            byte[] cue_sheet = d.CreateCueSheet(session_number, ref dgen, last_session_start_address);
 
 
 
@@ -715,21 +715,13 @@ namespace Valvidor.Burner.CD
 
             // but instead in a keyholestate.
 
-            // this code loops until testunitready indentifies the device as not being in
+            // this code waits while testunitready reports the device as busy in
 
             // this state.
 
-            bool done = false;
-
             MyDevice.LogSenseState = false;
 
-            do
-
-            {
-
-                cs = MyDevice.TestUnitReady(out done);
-
-            } while (!done);
+            cs = m_drive.WaitForDeviceReady(false);
 
             MyDevice.LogSenseState = true;
 
@@ -737,7 +729,7 @@ namespace Valvidor.Burner.CD
 
 
 
-            // Drives whose model contains this name skip the cache flush; the test unit ready loop
+            // Drives whose model contains this name skip the cache flush; the test unit ready wait
             // above has already waited for them.
             if (!m_drive.DriveModel.Contains("PLEXTOR"))
 

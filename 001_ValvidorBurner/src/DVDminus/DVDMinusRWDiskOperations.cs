@@ -4,8 +4,6 @@ using System.Windows.Forms;
 
 using Valvidor.Logging;
 using Valvidor.Scsi;
-using Valvidor.Audio;
-using Valvidor.Hardware;
 
 namespace Valvidor.Burner.DVDminus
 {
