@@ -49,14 +49,6 @@ namespace Valvidor.Logging
                 }
             }
         }
-
-        public void Clear()
-        {
-            lock (m_lock)
-            {
-                m_messages.Clear();
-            }
-        }
     }
 
     public class MessageAddedEventArgs : EventArgs
