@@ -97,7 +97,7 @@ namespace Valvidor.Burner
 					copy_size = size - x;
 				}
 
-				System.Runtime.InteropServices.Marshal.Copy(m_data, offset, ptr, copy_size);
+				System.Runtime.InteropServices.Marshal.Copy(m_data, offset, ptr + x, copy_size);
 				offset += copy_size;
 				x += copy_size;
 				
