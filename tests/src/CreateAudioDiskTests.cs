@@ -1,0 +1,258 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.IO;
+using System.Reflection;
+using System.Runtime.InteropServices;
+using System.Text;
+using System.Threading;
+using System.Windows.Forms;
+
+using Valvidor.Audio;
+using Valvidor.Audio.Acm;
+using Valvidor.Burner;
+using Valvidor.CreateAudioDisk;
+using Valvidor.Logging;
+using Valvidor.Scsi;
+using Xunit;
+
+namespace Valvidor.Tests
+{
+    /// <summary>
+    /// CreateAudioDisk's window driven through its own handlers, on a simulated CD-R set up
+    /// through VALVIDOR_DRIVES; its message boxes are closed as they come and their texts kept.
+    /// </summary>
+    public class CreateAudioDiskTests : IDisposable
+    {
+        private readonly string m_dir = Path.Combine(Path.GetTempPath(), "audiodisk-" + Guid.NewGuid().ToString("N"));
+        private readonly string m_mp3 = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../tests/data/audio/tone32k.mp3");
+        private readonly List<string> m_messages = new List<string>();
+
+        public CreateAudioDiskTests()
+        {
+            Directory.CreateDirectory(m_dir);
+            Environment.SetEnvironmentVariable("VALVIDOR_DRIVES", "E=CD-R:" + m_dir + "/disc.img");
+        }
+
+        public void Dispose()
+        {
+            Environment.SetEnvironmentVariable("VALVIDOR_DRIVES", null);
+            Directory.Delete(m_dir, true);
+        }
+
+        /// <summary>
+        /// A WAV file in CD audio format (44100 Hz, 16 bits, stereo) holding pcm.
+        /// </summary>
+        private string MakeWav(string name, byte[] pcm)
+        {
+            string path = Path.Combine(m_dir, name);
+            using (BinaryWriter w = new BinaryWriter(File.Create(path)))
+            {
+                w.Write(Encoding.ASCII.GetBytes("RIFF"));
+                w.Write(36 + pcm.Length);
+                w.Write(Encoding.ASCII.GetBytes("WAVEfmt "));
+                w.Write(16);
+                w.Write((ushort)1);
+                w.Write((ushort)2);
+                w.Write(44100);
+                w.Write(176400);
+                w.Write((ushort)4);
+                w.Write((ushort)16);
+                w.Write(Encoding.ASCII.GetBytes("data"));
+                w.Write(pcm.Length);
+                w.Write(pcm);
+            }
+            return path;
+        }
+
+        private static byte[] Noise(int bytes, int seed)
+        {
+            byte[] data = new byte[bytes];
+            new Random(seed).NextBytes(data);
+            return data;
+        }
+
+        /// <summary>
+        /// Calls a handler of the form on this (the GUI) thread, then lets the form run until
+        /// until holds; every message box shown meanwhile is closed and its text added to
+        /// m_messages.
+        /// </summary>
+        private void Call(CreateAudioDiskForm form, Func<bool> until, string method, params object[] args)
+        {
+            System.Windows.Forms.Timer closer = new System.Windows.Forms.Timer();
+            closer.Interval = 50;
+            closer.Tick += delegate
+            {
+                foreach (Form f in Application.OpenForms)
+                {
+                    FieldInfo text = f.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance);
+                    if (text != null && f.Visible)
+                    {
+                        m_messages.Add((string)text.GetValue(f));
+                        f.DialogResult = DialogResult.OK;
+                        break;
+                    }
+                }
+            };
+            closer.Start();
+            typeof(CreateAudioDiskForm).GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, args);
+            for (DateTime end = DateTime.Now.AddSeconds(60); !until() && DateTime.Now < end; Thread.Sleep(10))
+            {
+                Application.DoEvents();
+            }
+            closer.Stop();
+        }
+
+        private static object Field(CreateAudioDiskForm form, string name)
+        {
+            return typeof(CreateAudioDiskForm).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
+        }
+
+        /// <summary>
+        /// Sets a property of the grid's object from text, through its converter as the grid does.
+        /// </summary>
+        private static void SetText(object props, string name, string text)
+        {
+            PropertyDescriptor pd = TypeDescriptor.GetProperties(props)[name];
+            pd.SetValue(props, pd.Converter.ConvertFromString(text));
+        }
+
+        /// <summary>
+        /// The CD audio the program decodes from the file.
+        /// </summary>
+        private static byte[] Decode(string path)
+        {
+            AcmReader r = AcmReader.Create(new AcmManager(new Logger()), path);
+            short a, b, c, d;
+            Assert.True(r.ScanInputFile(out a, out b, out c, out d));
+            byte[] pcm = new byte[r.ByteCount];
+            IntPtr buf = Marshal.AllocHGlobal(pcm.Length);
+            int n, done = 0;
+            while ((n = r.Read(buf + done, pcm.Length - done)) > 0)
+            {
+                done += n;
+            }
+            Marshal.Copy(buf, pcm, 0, pcm.Length);
+            Marshal.FreeHGlobal(buf);
+            return pcm;
+        }
+
+        [Fact]
+        public void TracksAndDiskTextAreBurnedSessionAtOnceOnACdR()
+        {
+            byte[] first = Noise(211680, 1);
+            byte[] second = Noise(70000, 2);
+            string[] files = { MakeWav("first.wav", first), MakeWav("second.wav", second), m_mp3 };
+            byte[][] expected = { first, second, Decode(m_mp3) };
+
+            using (CreateAudioDiskForm form = new CreateAudioDiskForm())
+            {
+                form.Show();
+                Call(form, () => true, "AddFiles", new object[] { files });
+                Assert.Equal(3, ((ListView)Field(form, "TrackList")).Items.Count);
+
+                object props = ((PropertyGrid)Field(form, "DiskText")).SelectedObject;
+                SetText(props, "Title", "Sine Waves");
+                SetText(props, "Performer", "The Oscillators");
+                SetText(props, "Genre", "Jazz");
+
+                Call(form, () => m_messages.Count > 0, "Record_Click", null, EventArgs.Empty);
+                Assert.Single(m_messages);
+                Assert.StartsWith("The burn operation completed successfully", m_messages[0]);
+            }
+
+            using (Device dev = new Device(new Logger()))
+            {
+                Assert.True(dev.Open(@"\\.\E:"));
+                IList<TocEntry> toc;
+                Assert.Equal(Device.CommandStatus.Success, dev.ReadToc(out toc));
+                Assert.Equal(4, toc.Count);
+
+                // Every track is audio, padded to the 300 sectors of the shortest track, and the
+                // next one starts after its 150 sector pregap.
+                for (int t = 0; t < 3; t++)
+                {
+                    Assert.Equal(0, toc[t].Control & 4);
+                    Assert.Equal(t * 450, toc[t].StartAddress);
+                    byte[] back = new byte[300 * 2352];
+                    IntPtr buf = Marshal.AllocHGlobal(back.Length);
+                    for (int s = 0; s < 300; s += 25)
+                    {
+                        Assert.Equal(Device.CommandStatus.Success, dev.ReadCd(t * 450 + s, 25, buf + s * 2352, 25 * 2352));
+                    }
+                    Marshal.Copy(buf, back, 0, back.Length);
+                    Marshal.FreeHGlobal(buf);
+
+                    byte[] track = new byte[back.Length];
+                    Array.Copy(expected[t], track, expected[t].Length);
+                    Assert.Equal(track, back);
+                }
+
+                // The lead-in holds the disk's title, performer and genre (Jazz, 14), and packs only.
+                byte[] packs;
+                Assert.Equal(Device.CommandStatus.Success, dev.ReadCdText(out packs));
+                StringBuilder text = new StringBuilder();
+                for (int p = 0; p < packs.Length; p += 18)
+                {
+                    Assert.InRange(packs[p], 0x80, 0x8f);
+                    text.Append(packs[p].ToString("x2") + ":");
+                    text.Append(packs[p] == 0x87 ? packs[p + 5].ToString() : Encoding.ASCII.GetString(packs, p + 4, 12).TrimEnd('\0'));
+                    text.Append(" ");
+                }
+                Assert.StartsWith("80:Sine Waves 80: 81:The Oscillat 81:ors 87:14 8f:", text.ToString());
+            }
+        }
+
+        [Fact]
+        public void CueSheetOfATwoTrackDiskHasPregapsMinimumLengthCdTextAndLeadOut()
+        {
+            DiskBurnImage image = new DiskBurnImage(null);
+            AcmManager mgr = new AcmManager(new Logger());
+            foreach (int sectors in new int[] { 100, 400 })
+            {
+                AcmReader reader = AcmReader.Create(mgr, MakeWav(sectors + ".wav", new byte[sectors * 2352]));
+                short a, b, c, d;
+                Assert.True(reader.ScanInputFile(out a, out b, out c, out d));
+                image.AddTrack(new TrackBurnImage(TrackBurnImage.TrackType.Audio, new AudioDataSource(reader)));
+            }
+            image.AddCDTextLanguage(CDTextEncoderDecoder.LanguageType.English);
+            image.AddCDTextField(new CDTextField(CDTextField.TextFieldType.Title, 0, new CDTextDataString("Two")));
+            image.StartSector = -150;
+            image.TargetMedia = DiskBurnImage.DiskTargetType.CD_SAO;
+
+            object[] args = { (byte)1, new DataGenerator(null, 4, 65536), -11634L };
+            byte[] sheet = (byte[])typeof(DiskBurnImage).GetMethod("CreateCueSheet", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(image, args);
+
+            byte[] expected =
+            {
+                0x01, 0x00, 0x00, 0x41, 0, 0, 0, 0,     // lead-in, CD-Text packs from the host
+                0x21, 0x01, 0x00, 0x00, 0, 0, 0, 0,     // track 1 pregap at -150
+                0x21, 0x01, 0x01, 0x00, 0, 0, 2, 0,     // track 1 at 0, 100 sectors padded to 300
+                0x21, 0x02, 0x00, 0x00, 0, 0, 6, 0,     // track 2 pregap at 300
+                0x21, 0x02, 0x01, 0x00, 0, 0, 8, 0,     // track 2 at 450, 400 sectors
+                0x01, 0xaa, 0x01, 0x01, 0, 0, 13, 25    // lead-out at 850
+            };
+            Assert.Equal(expected, sheet);
+        }
+
+        [Fact]
+        public void EmptyTrackListAndFilesThatAreNotAudioGiveTheirMessages()
+        {
+            string text = Path.Combine(m_dir, "notes.wav");
+            File.WriteAllText(text, "these are not the samples you are looking for");
+
+            using (CreateAudioDiskForm form = new CreateAudioDiskForm())
+            {
+                form.Show();
+                Call(form, () => true, "Record_Click", null, EventArgs.Empty);
+                Call(form, () => true, "AddFiles", new object[] { new string[] { text } });
+                Assert.Empty(((ListView)Field(form, "TrackList")).Items);
+            }
+
+            Assert.Equal(2, m_messages.Count);
+            Assert.StartsWith("You did not add any audio files.", m_messages[0]);
+            Assert.Equal("The file '" + text + "' cannot be added - this is not a wave file, expected 'RIFF' in header", m_messages[1]);
+            Assert.False(File.Exists(Path.Combine(m_dir, "disc.img")));
+        }
+    }
+}
