@@ -280,10 +280,15 @@ namespace Valvidor.CreateAudioDisk
                 return;
             }
 
-            if (!m_drive.IsBurnSupported ||
-                (m_drive.CurrentProfile != Drive.SupportedProfiles.CDRecordable && m_drive.CurrentProfile != Drive.SupportedProfiles.CDReWritable))
+            if (!m_drive.IsBurnSupported)
             {
-                MessageBox.Show("The media loaded in the drive is not supported!  An audio disk needs a CD-R or CD-RW", "Error!", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                MessageBox.Show("The media loaded in the drive is not supported!", "Error!", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                return;
+            }
+
+            if (m_drive.CurrentProfile != Drive.SupportedProfiles.CDRecordable && m_drive.CurrentProfile != Drive.SupportedProfiles.CDReWritable)
+            {
+                MessageBox.Show("An audio disk can only be burned on a CD-R or CD-RW.  Please insert one and press 'Burn Disk' again", "Error!", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 return;
             }
 
