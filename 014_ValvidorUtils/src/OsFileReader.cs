@@ -89,6 +89,14 @@ namespace Valvidor.Utils
             get { return m_stream.Position; }
         }
 
+        /// <summary>
+        /// The length of the open file in bytes.
+        /// </summary>
+        public long Length
+        {
+            get { return m_stream.Length; }
+        }
+
         public int LastError
         {
             get { return m_last_error; }
