@@ -152,7 +152,8 @@ namespace Valvidor.EraseDisk
 			}
 			while (EraseWorker.IsBusy)
 			{
-				// Just wait
+				// The worker's progress calls and its completion need this thread's messages.
+				Application.DoEvents();
 			}
 			
 			base.OnClosing(e);
@@ -163,6 +164,10 @@ namespace Valvidor.EraseDisk
 		/// </summary>
 		protected override void OnMediaArrived()
 		{
+			if (EraseWorker.IsBusy)
+			{
+				return;
+			}
 			InitializeSelection();
 		}
 
@@ -171,6 +176,10 @@ namespace Valvidor.EraseDisk
 		/// </summary>
 		protected override void OnMediaRemoved()
 		{
+			if (EraseWorker.IsBusy)
+			{
+				return;
+			}
 			InitializeSelection();
 		}
 
@@ -200,7 +209,11 @@ namespace Valvidor.EraseDisk
 			MessageBoxIcon icon    = MessageBoxIcon.Hand;
 
 			// A null status means success. Every path in EraseWorker_DoWork that runs a drive
-			// command stores its result here.
+			// command stores its result here; an exception it threw is the result instead.
+			if (args.Error != null)
+			{
+				m_exit_status = new BurnerError(args.Error.Message);
+			}
 			if (m_exit_status == null)
 			{
 				if (m_drive.CurrentProfile == Drive.SupportedProfiles.BDRE)
@@ -221,6 +234,9 @@ namespace Valvidor.EraseDisk
 				icon    = MessageBoxIcon.Hand;
 			}
 
+			// The media events of the erase's own eject came while it ran and were ignored.
+			InitializeSelection();
+
 			MessageBox.Show(message, caption, MessageBoxButtons.OK, icon);
 
 						
@@ -238,11 +254,10 @@ namespace Valvidor.EraseDisk
 			m_drive.Device.LogSenseState = true;
 
 			// This is the same rule InitializeSelection applies to the radio buttons. An
-			// unformatted BD-RE can only take the rescan option. When it returns here,
-			// m_exit_status is not set.
+			// unformatted BD-RE can only take the rescan option.
 			if ( disk_info.DiskStatus == DiskInformation.DiskStatusType.Unformatted && (m_defect_processing != DefectProcessingType.RescanForDefects))
 			{
-				MessageBox.Show("This BD-RE disk has not been formatted.  You must choose 'Rescan For Defects' to initially format the disk", "Error!", MessageBoxButtons.OK, MessageBoxIcon.Information);
+				m_exit_status = new BurnerError("This BD-RE disk has not been formatted.  You must choose 'Rescan For Defects' to initially format the disk");
 				return;
 			}
 
@@ -621,6 +636,8 @@ namespace Valvidor.EraseDisk
 
 				// Index 1 picks the middle of the three sizes returned by GetBDRELogicalDiskSizes.
 				UserDataAreaSize.SelectedIndex = 1;
+				radioButton1.Enabled           = true;
+				radioButton2.Enabled           = true;
 				// Setting Checked raises the radio button's CheckedChanged handler, which sets
 				// m_defect_processing. The field therefore follows whichever button ends up
 				// checked.
@@ -966,6 +983,7 @@ namespace Valvidor.EraseDisk
 			this.DVDRamGroupBox.TabIndex = 6;
 			this.DVDRamGroupBox.TabStop = false;
 			this.DVDRamGroupBox.Text = "DVD Ram";
+			this.DVDRamGroupBox.Visible = false;
 			// 
 			// CertifyMedia
 			// 

@@ -130,12 +130,20 @@ namespace Valvidor.CopyDisk
 
 		protected override void OnMediaArrived()
 		{
+			if (m_burner_thread != null)
+			{
+				return;
+			}
 			SourceSelector_SelectionChanged(this, EventArgs.Empty);
 			DestinationSelector_SelectionChanged(this, EventArgs.Empty);
 		}
 
 		protected override void OnMediaRemoved()
 		{
+			if (m_burner_thread != null)
+			{
+				return;
+			}
 			SourceSelector_SelectionChanged(this, EventArgs.Empty);
 			DestinationSelector_SelectionChanged(this, EventArgs.Empty);
 		}
@@ -231,6 +239,7 @@ namespace Valvidor.CopyDisk
 			else
 			{
 				DestinationDesc.Text = "No Drive Selected";
+				burnToolStripMenuItem.Enabled = false;
 			}
 		}
 
@@ -356,6 +365,7 @@ namespace Valvidor.CopyDisk
 			{
 				m_image_name = FindTempImageName();
 				m_copy_tasks.Add(CopySteps.DiskToImage);
+				m_copy_tasks.Add(CopySteps.EjectDisk);
 				m_copy_tasks.Add(CopySteps.Swap);
 				m_copy_tasks.Add(CopySteps.ImageToDisk);
 				m_copy_tasks.Add(CopySteps.RemoveImage);
@@ -396,7 +406,7 @@ namespace Valvidor.CopyDisk
 				}
 			}
 
-			if (m_copy_tasks != null)
+			if (m_copy_tasks.Count > 0)
 			{
 				CopyButton.Enabled = false;
 
@@ -411,6 +421,9 @@ namespace Valvidor.CopyDisk
 			m_timer.Stop();
 
 			m_burner_thread = null;
+
+			// The media events of the copy's own ejects came while it ran and were ignored.
+			OnMediaArrived();
 
 			CopyButton.Enabled = true;
 
@@ -539,12 +552,11 @@ namespace Valvidor.CopyDisk
 			Device.CommandStatus status = device.StartStopUnit(true,
 				 Device.PowerControl.Active, Device.StartState.Eject);
 
-			if (status != Device.CommandStatus.Good)
-			{
-				return Drive.CreateErrorObject(status, device);
-			}
+			DiskOperationError err = Drive.CreateErrorObject(status, device);
 
-			return null;
+			device.Dispose();
+
+			return err;
 		}
 
 		#endregion Misc Handlers
@@ -572,6 +584,7 @@ namespace Valvidor.CopyDisk
 
 			if (err != null)
 			{
+				disk.Dispose();
 				return err;
 			}
 
@@ -579,6 +592,7 @@ namespace Valvidor.CopyDisk
 
 			if (!filedest.Open(imagedest, OsFileWriter.OpenType.CreateNew))
 			{
+				disk.Dispose();
 				return new DeviceIoctlError(
 					"Open", (uint)filedest.LastError);
 			}
@@ -613,6 +627,7 @@ namespace Valvidor.CopyDisk
 
 			if (err != null)
 			{
+				disk.Dispose();
 				return err;
 			}
 
@@ -620,6 +635,7 @@ namespace Valvidor.CopyDisk
 
 			if (!filesrc.Open(imagesrc))
 			{
+				disk.Dispose();
 				return new DeviceIoctlError(
 					"Open", (uint)filesrc.LastError);
 			}
@@ -654,6 +670,7 @@ namespace Valvidor.CopyDisk
 
 			if (err != null)
 			{
+				disksrc.Dispose();
 				return err;
 			}
 
@@ -906,7 +923,7 @@ namespace Valvidor.CopyDisk
 			}
 
 			TimeSpan elapsed = DateTime.Now - m_start;
-			Elapsed.Text = "Elapsed Time: " + elapsed.Minutes + ":" + elapsed.Seconds.ToString("D2");
+			Elapsed.Text = "Elapsed Time: " + (int)elapsed.TotalMinutes + ":" + elapsed.Seconds.ToString("D2");
 		}
 
 		private void RunTasks()
@@ -1044,6 +1061,7 @@ namespace Valvidor.CopyDisk
 
 			if (error != null)
 			{
+				drv.Dispose();
 				String msg = "Cannot open selected destination device - " +
 					error.Message;
 				MessageBox.Show(msg, "Error!",
@@ -1069,6 +1087,7 @@ namespace Valvidor.CopyDisk
 			if (dirform.ShowDialog() == DialogResult.OK)
 			{
 				m_temp_dir = dirform.TempDir;
+				SetStartupString("General:TemporaryDirectory", m_temp_dir);
 			}
 		}
 
