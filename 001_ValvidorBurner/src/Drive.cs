@@ -70,7 +70,6 @@ namespace Valvidor.Burner
 
         private Device m_device;
         private DiskOperations m_ops;
-        private bool m_initialized;
         private SupportedProfiles m_profile;
         private string m_model = string.Empty;
         private int m_buffer_length;
@@ -122,7 +121,6 @@ namespace Valvidor.Burner
             }
             m_profile = (SupportedProfiles)profile;
             m_ops = CreateOperations();
-            m_initialized = true;
             return null;
         }
 
@@ -152,21 +150,6 @@ namespace Valvidor.Burner
                     return new BDREDiskOperations(this);
             }
             return null;
-        }
-
-        /// <summary>
-        /// The operations of the media; Initialize runs first if it has not yet.
-        /// </summary>
-        private DiskOperations Operations
-        {
-            get
-            {
-                if (!m_initialized)
-                {
-                    Initialize();
-                }
-                return m_ops;
-            }
         }
 
         private DiskOperationError NoOperations()
@@ -245,12 +228,12 @@ namespace Valvidor.Burner
 
         public bool IsBurnSupported
         {
-            get { return Operations != null && m_ops.IsBurnSupported; }
+            get { return m_ops != null && m_ops.IsBurnSupported; }
         }
 
         public bool IsEraseSupported
         {
-            get { return Operations != null && m_ops.IsEraseSupported; }
+            get { return m_ops != null && m_ops.IsEraseSupported; }
         }
 
         /// <summary>
@@ -258,7 +241,7 @@ namespace Valvidor.Burner
         /// </summary>
         public long WritableCapacityInSectors
         {
-            get { return (Operations == null) ? 0 : m_ops.WritableCapacityInSectors; }
+            get { return (m_ops == null) ? 0 : m_ops.WritableCapacityInSectors; }
         }
 
         /// <summary>
@@ -303,7 +286,7 @@ namespace Valvidor.Burner
         /// </summary>
         public DiskBurnOptions GetDefaultBurnOptions()
         {
-            return (Operations == null) ? null : m_ops.GetDefaultBurnOptions();
+            return (m_ops == null) ? null : m_ops.GetDefaultBurnOptions();
         }
 
         /// <summary>
@@ -312,7 +295,7 @@ namespace Valvidor.Burner
         /// </summary>
         public DiskBurnOptions GetBurnOptions(DiskBurnOptions options)
         {
-            if (Operations == null)
+            if (m_ops == null)
             {
                 return null;
             }
@@ -325,7 +308,7 @@ namespace Valvidor.Burner
         public DiskOperationError BurnDisk(DiskBurnOptions options, DiskBurnImage image, out ulong bytes)
         {
             bytes = 0;
-            if (Operations == null)
+            if (m_ops == null)
             {
                 return NoOperations();
             }
@@ -334,7 +317,7 @@ namespace Valvidor.Burner
 
         public DiskOperationError Erase(EraseType et)
         {
-            if (Operations == null)
+            if (m_ops == null)
             {
                 return NoOperations();
             }
