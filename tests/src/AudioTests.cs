@@ -26,11 +26,11 @@ namespace Valvidor.Tests
         }
 
         /// <summary>
-        /// A RIFF WAVE file: a 16-byte fmt chunk, the data chunk, then the extra chunk if any.
+        /// A RIFF WAVE file in dir: a 16-byte fmt chunk, the data chunk, then the extra chunk if any.
         /// </summary>
-        private string MakeWav(string name, ushort tag, int channels, int rate, int bits, byte[] data, string extra)
+        internal static string MakeWav(string dir, string name, ushort tag, int channels, int rate, int bits, byte[] data, string extra)
         {
-            string path = Path.Combine(m_dir, name);
+            string path = Path.Combine(dir, name);
             using (BinaryWriter w = new BinaryWriter(File.Create(path)))
             {
                 w.Write(Encoding.ASCII.GetBytes("RIFF"));
@@ -91,7 +91,7 @@ namespace Valvidor.Tests
         {
             byte[] data = new byte[10000];
             new Random(7).NextBytes(data);
-            string path = MakeWav("cd.wav", 1, 2, 44100, 16, data, "INFOISFT\u0004\0\0\0noise");
+            string path = MakeWav(m_dir, "cd.wav", 1, 2, 44100, 16, data, "INFOISFT\u0004\0\0\0noise");
 
             Assert.Equal(data, ReadAll(path));
         }
@@ -106,7 +106,7 @@ namespace Valvidor.Tests
             {
                 data[i] = (byte)(i % 2 == 0 ? 192 : 64);
             }
-            byte[] pcm = ReadAll(MakeWav("low.wav", 1, 1, 11025, 8, data, null));
+            byte[] pcm = ReadAll(MakeWav(m_dir, "low.wav", 1, 1, 11025, 8, data, null));
 
             Assert.Equal(data.Length * 16, pcm.Length);
             short[] expected = { 16384, 8192, 0, -8192, -16384, -8192, 0, 8192, 16384 };
@@ -152,7 +152,7 @@ namespace Valvidor.Tests
             string text = Path.Combine(m_dir, "notes.wav");
             File.WriteAllText(text, "these are not the samples you are looking for");
             File.Copy(text, Path.Combine(m_dir, "notes.mp3"));
-            string adpcm = MakeWav("adpcm.wav", 2, 2, 44100, 4, new byte[512], null);
+            string adpcm = MakeWav(m_dir, "adpcm.wav", 2, 2, 44100, 4, new byte[512], null);
 
             Assert.Contains("RIFF", Assert.Throws<InvalidFileFormat>(() => AcmReader.Create(m_mgr, text)).Message);
             Assert.Throws<InvalidFileFormat>(() => AcmReader.Create(m_mgr, Path.Combine(m_dir, "notes.mp3")));

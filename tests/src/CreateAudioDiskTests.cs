@@ -45,24 +45,7 @@ namespace Valvidor.Tests
         /// </summary>
         private string MakeWav(string name, byte[] pcm)
         {
-            string path = Path.Combine(m_dir, name);
-            using (BinaryWriter w = new BinaryWriter(File.Create(path)))
-            {
-                w.Write(Encoding.ASCII.GetBytes("RIFF"));
-                w.Write(36 + pcm.Length);
-                w.Write(Encoding.ASCII.GetBytes("WAVEfmt "));
-                w.Write(16);
-                w.Write((ushort)1);
-                w.Write((ushort)2);
-                w.Write(44100);
-                w.Write(176400);
-                w.Write((ushort)4);
-                w.Write((ushort)16);
-                w.Write(Encoding.ASCII.GetBytes("data"));
-                w.Write(pcm.Length);
-                w.Write(pcm);
-            }
-            return path;
+            return AudioTests.MakeWav(m_dir, name, 1, 2, 44100, 16, pcm, null);
         }
 
         private static byte[] Noise(int bytes, int seed)
