@@ -292,6 +292,20 @@ namespace Valvidor.CreateAudioDisk
                 return;
             }
 
+            // A CD-RW that is not blank is burned only after the quick erase that the user agrees to.
+            DiskInformation info;
+            bool erase = false;
+            if (m_drive.CurrentProfile == Drive.SupportedProfiles.CDReWritable &&
+                m_device.ReadDiskInformation(out info) == Device.CommandStatus.Success && info.DiskStatus != DiskInformation.DiskStatusType.EmptyDisk)
+            {
+                if (MessageBox.Show("The disk in the drive is not erased.  Do you wish to erase the disk?", "Erase", MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.No)
+                {
+                    MessageBox.Show("Insert a blank disk and press 'Burn Disk' again.");
+                    return;
+                }
+                erase = true;
+            }
+
             m_image = new DiskBurnImage(m_logger);
             foreach (ListViewItem item in TrackList.Items)
             {
@@ -299,7 +313,7 @@ namespace Valvidor.CreateAudioDisk
             }
             AddDiskText(m_image);
 
-            m_options = new CDR_RWDiskBurnOptions(m_drive.GetDefaultBurnOptions().Speed, false, CDR_RWDiskBurnOptions.BurnType.SessionAtOnce, false);
+            m_options = new CDR_RWDiskBurnOptions(m_drive.GetDefaultBurnOptions().Speed, false, CDR_RWDiskBurnOptions.BurnType.SessionAtOnce, erase);
 
             EnableControls(false);
             m_burner_thread = new Thread(new ThreadStart(RecordProc));
