@@ -169,7 +169,10 @@ namespace Valvidor.Isofs
 			}
 		public bool RenameElement(DiskImageDirectory parent,DiskImageElement elem,string newname)
 			{
+			m_dirty = true;
 			elem.LocalName = newname;
+			if(ImageChanged != null)
+				ImageChanged(this,new ImageChangedEventArgs(elem,ImageChangedEventArgs.ChangeType.Renamed));
 			return true;
 			}
 		public DiskImageDirectory AddNewDir(DiskImageDirectory parent,string name)

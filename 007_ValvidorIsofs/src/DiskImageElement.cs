@@ -84,7 +84,14 @@ namespace Valvidor.Isofs
         public String LocalName
         {
             get { return m_fs_name; }
-            set { m_fs_name = value; }
+            set
+            {
+                m_fs_name = value;
+                // the cached names were made from the old name
+                m_iso_name = String.Empty;
+                m_joliet_name = String.Empty;
+                m_udf_name = String.Empty;
+            }
         }
 
         /// <summary>

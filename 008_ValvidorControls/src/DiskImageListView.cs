@@ -276,6 +276,23 @@ namespace Valvidor.Controls
 
         private void RenameMenuItemHandler(Object sender, System.EventArgs args)
         {
+            // start the in place edit of the item under the menu point
+            ListViewHitTestInfo i = HitTest(m_menu_point);
+            if (i.Item != null && i.Item.Tag is DiskImageElement)
+                i.Item.BeginEdit();
+        }
+
+        /// <summary>
+        /// A finished edit renames the element in the image, whose change event shows the new name
+        /// in the current name style; a cancelled or empty edit changes nothing.
+        /// </summary>
+        protected override void OnAfterLabelEdit(LabelEditEventArgs e)
+        {
+            base.OnAfterLabelEdit(e);
+            DiskImageElement elem = Items[e.Item].Tag as DiskImageElement;
+            if (!String.IsNullOrEmpty(e.Label) && elem != null)
+                m_image.RenameElement(elem.Parent, elem, e.Label);
+            e.CancelEdit = true;
         }
 
         private void SetupColumns()

@@ -292,6 +292,11 @@ namespace Valvidor.Tests
                 System.Drawing.Point p = PointToScreen(new System.Drawing.Point(1, ClientSize.Height - 1));
                 OnDragDrop(new DragEventArgs(new DataObject(DataFormats.FileDrop, paths), 0, p.X, p.Y, DragDropEffects.Copy, DragDropEffects.Copy));
             }
+
+            public void EndEdit(int index, string label)
+            {
+                OnAfterLabelEdit(new LabelEditEventArgs(index, label));
+            }
         }
 
         [Fact]
@@ -316,6 +321,11 @@ namespace Valvidor.Tests
                 view.Drop(new[] { Path.Combine(m_dir, "dropped file.txt"), Path.Combine(m_dir, "More Files") });
                 Assert.Equal(new[] { "INNER", "MORE_FI0", "DROPP000.TXT;1" }, view.Items.Cast<ListViewItem>().Select(i => i.Text));
                 Assert.Equal(1, ((DiskImageDirectory)sub.Find(DiskImageElement.NameType.Local, "More Files", false)).FileCount);
+
+                // an in place edit renames the element, shown in the ISO style
+                view.EndEdit(2, "renamed.txt");
+                Assert.Equal("RENAMED.TXT;1", view.Items[2].Text);
+                Assert.Equal("renamed.txt", ((DiskImageElement)view.Items[2].Tag).GetName(DiskImageElement.NameType.Local));
             }
         }
     }
