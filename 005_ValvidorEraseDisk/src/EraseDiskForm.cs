@@ -198,6 +198,8 @@ namespace Valvidor.EraseDisk
 			EnableControls(true);
 						
 			m_timer.Stop();
+			// Erase_Click attaches the handler again for the next operation.
+			m_timer.Tick -= new EventHandler(TimerTickHandler);
 			// The bar and title are set to 100% whatever the outcome; the message box reports the
 			// actual result.
 			Progress.Value = Progress.Maximum;
