@@ -37,9 +37,8 @@ namespace Valvidor.DvdMaster
         {
             get
             {
-                // This is the byte length, not the number of 8-byte commands; a list of 3 commands
-                // would report 24.
-                return m_commands.GetLength(0);
+                // Each command is 8 bytes, so 24 bytes hold 3 commands.
+                return m_commands.GetLength(0) / 8;
             } // get
         } // Count
 

@@ -22,7 +22,7 @@ namespace Valvidor.DvdMaster
         /// <param name="end">the ending cell in the program chain</param>
         public DvdProgram(DvdProgramChain chain, byte start, byte end)
         {
-            // The chain argument is not stored by this overload, so m_chain stays null.
+            m_chain = chain;
             m_start_cell = start;
             m_end_cell = end;
         } // DvdProgram(chain,start,end)
