@@ -45,25 +45,26 @@ namespace Valvidor.DvdReader
             string path = Path.Combine(m_base_dir, "VIDEO_TS");
             path = Path.Combine(path, filename);
 
-            FileStream ifsStrm = new FileStream(path, FileMode.Open, FileAccess.Read);
-
-            if (!ReadVideoManagerInfoManagement(ifsStrm))
+            using (FileStream ifsStrm = new FileStream(path, FileMode.Open, FileAccess.Read))
             {
+                if (!ReadVideoManagerInfoManagement(ifsStrm))
+                {
+                    ifsStrm.Close();
+                    return false;
+                }
+                if (!ReadVideoManagerPartOfTitleSearch(ifsStrm))
+                {
+                    ifsStrm.Close();
+                    return false;
+                }
+                if (!ReadVideoManagerProgramChainUnits(ifsStrm))
+                {
+                    ifsStrm.Close();
+                    return false;
+                }
                 ifsStrm.Close();
-                return false;
+                return true;
             }
-            if (!ReadVideoManagerPartOfTitleSearch(ifsStrm))
-            {
-                ifsStrm.Close();
-                return false;
-            }
-            if (!ReadVideoManagerProgramChainUnits(ifsStrm))
-            {
-                ifsStrm.Close();
-                return false;
-            }
-            ifsStrm.Close();
-            return true;
         }
 
         private bool ReadVideoManagerProgramChainUnits(FileStream strm)
