@@ -44,17 +44,18 @@ namespace Valvidor.Audio
 
         public override void ReadHeader(string filename)
         {
-            FileStream instrm = new FileStream(
+            using (FileStream instrm = new FileStream(
                     filename,
                     FileMode.Open,
                     FileAccess.Read
-                );
+                ))
+            {
+                // create data format
+                ProbeFile(filename, instrm);
 
-            // create data format
-            ProbeFile(filename, instrm);
-
-            // save audio data position
-            m_audio_data_position = instrm.Position;
+                // save audio data position
+                m_audio_data_position = instrm.Position;
+            }
 
             // now that we have seen it
             m_file_type_string = "WAV File, " +

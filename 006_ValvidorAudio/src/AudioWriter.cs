@@ -41,47 +41,68 @@ namespace Valvidor.Audio
 
         public override void ReadHeader(string filename)
         {
-            FileStream instrm = new FileStream(
+            byte[] frame = new byte[4];
+
+            using (FileStream instrm = new FileStream(
                     filename,
                     FileMode.Open,
                     FileAccess.Read
-                );
-
-            // create data format
-            if (!ProbeFile(filename, instrm))
+                ))
             {
-                throw new InvalidFileFormat(filename, "invalid MP3 file, no MPEG layer 3 frame found");
-            }
+                // create data format
+                if (!ProbeFile(filename, instrm))
+                {
+                    throw new InvalidFileFormat(filename, "invalid MP3 file, no MPEG layer 3 frame found");
+                }
 
-            // save audio data position
-            m_audio_data_position = instrm.Position;
+                // save audio data position
+                m_audio_data_position = instrm.Position;
+
+                // the first frame's header describes the audio
+                instrm.Read(frame, 0, 4);
+            }
 
             Valvidor.Audio.Acm.AcmFormatDesc fmtdesc = new Valvidor.Audio.Acm.AcmFormatDesc(WaveFormat.MPEGLAYER3, 2);
 
             // create a format blob
-            CreateFormat();
+            CreateFormat(frame);
 
             // now that we have seen it
             m_file_type_string = "Mpeg Layer 3 File (mp3)";
         }
 
-        private void CreateFormat()
+        // kbit/s by bitrate index (MPEG-1, then MPEG-2 and 2.5) and Hz by sample rate index
+        // (MPEG-1) of layer 3; an index no frame may hold gives 0
+        private static readonly int[] s_kbits_v1 = { 0, 32, 40, 48, 56, 64, 80, 96, 112, 128, 160, 192, 224, 256, 320, 0 };
+        private static readonly int[] s_kbits_v2 = { 0, 8, 16, 24, 32, 40, 48, 56, 64, 80, 96, 112, 128, 144, 160, 0 };
+        private static readonly int[] s_rates = { 44100, 48000, 32000, 0 };
+
+        /// <summary>
+        /// Describes the audio as the first frame's header gives it: version (3 is MPEG-1, 2 MPEG-2,
+        /// 0 MPEG-2.5 at half and a quarter of the rate), bitrate, sample rate and channels (3 is mono).
+        /// </summary>
+        private void CreateFormat(byte[] frame)
         {
+            int version = (frame[1] >> 3) & 3;
+            int kbits = (version == 3 ? s_kbits_v1 : s_kbits_v2)[frame[2] >> 4];
+            int rate = s_rates[(frame[2] >> 2) & 3] >> (version == 3 ? 0 : version == 2 ? 1 : 2);
+
             unsafe
             {
                 MPEGLAYER3WAVEFORMAT mp3wfx = new MPEGLAYER3WAVEFORMAT();
 
                 mp3wfx.wfx.cbSize = 12; // sizeof(MPEGLAYER3WAVEFORMAT) - sizeof(WAVEFORMATEX);
                 mp3wfx.wfx.wFormatTag = (ushort)WaveFormat.MPEGLAYER3;
-                mp3wfx.wfx.nAvgBytesPerSec = 20480; // dwBitRate
-                mp3wfx.wfx.nChannels = 2;
-                mp3wfx.wfx.nSamplesPerSec = 44100;
+                mp3wfx.wfx.nAvgBytesPerSec = (uint)(kbits * 1000 / 8); // dwBitRate
+                mp3wfx.wfx.nChannels = (ushort)((frame[3] >> 6) == 3 ? 1 : 2);
+                mp3wfx.wfx.nSamplesPerSec = (uint)rate;
                 mp3wfx.wfx.wBitsPerSample = 0;
                 mp3wfx.wfx.nBlockAlign = 1;
 
                 mp3wfx.wID = 1; // dwID
                 mp3wfx.fdwFlags = 2;
-                mp3wfx.nBlockSize = 417;
+                // a frame without padding
+                mp3wfx.nBlockSize = (ushort)(rate == 0 ? 0 : (version == 3 ? 144 : 72) * kbits * 1000 / rate);
                 mp3wfx.nFramesPerBlock = 1;
                 mp3wfx.nCodecDelay = 1393;
 

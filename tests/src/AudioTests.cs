@@ -13,11 +13,15 @@ namespace Valvidor.Tests
     public class AudioTests : IDisposable
     {
         private readonly string m_dir = Path.Combine(Path.GetTempPath(), "audiotest-" + Guid.NewGuid().ToString("N"));
-        private readonly AcmManager m_mgr = new AcmManager(new Logger());
+        private readonly MemorySink m_log = new MemorySink();
+        private readonly AcmManager m_mgr;
 
         public AudioTests()
         {
             Directory.CreateDirectory(m_dir);
+            Logger logger = new Logger();
+            logger.SetSink(UserMessage.Category.CAT_AUDIO, m_log);
+            m_mgr = new AcmManager(logger);
         }
 
         public void Dispose()
@@ -57,11 +61,13 @@ namespace Valvidor.Tests
         }
 
         /// <summary>
-        /// Opens the file as the program does, scans it and reads all of its CD audio.
+        /// Opens the file as the program does, scans it and reads all of its CD audio. Reading
+        /// the header leaves the file free.
         /// </summary>
         private byte[] ReadAll(string path)
         {
             AcmReader r = AcmReader.Create(m_mgr, path);
+            File.Open(path, FileMode.Open, FileAccess.ReadWrite, FileShare.None).Dispose();
             short a, b, c, d;
             Assert.True(r.ScanInputFile(out a, out b, out c, out d));
 
@@ -128,6 +134,8 @@ namespace Valvidor.Tests
             byte[] pcm = ReadAll(path);
             int frames = pcm.Length / 4;
 
+            Assert.Contains(m_log.Messages, m => m.Text.EndsWith("MPEGLAYER3 32000 Hz 1 ch 0 bit to PCM 44100 Hz 2 ch 16 bit"));
+
             Assert.InRange(frames, 22050, 22050 * 5 / 4);
 
             int crossings = 0;
@@ -157,6 +165,10 @@ namespace Valvidor.Tests
             Assert.Contains("RIFF", Assert.Throws<InvalidFileFormat>(() => AcmReader.Create(m_mgr, text)).Message);
             Assert.Throws<InvalidFileFormat>(() => AcmReader.Create(m_mgr, Path.Combine(m_dir, "notes.mp3")));
             Assert.Contains("codec", Assert.Throws<InvalidFileFormat>(() => AcmReader.Create(m_mgr, adpcm)).Message);
+            foreach (string file in new[] { text, Path.Combine(m_dir, "notes.mp3"), adpcm })
+            {
+                File.Open(file, FileMode.Open, FileAccess.ReadWrite, FileShare.None).Dispose();
+            }
         }
 
         [Fact]
