@@ -321,7 +321,7 @@ namespace Valvidor.Audio.Acm
                         unsafe
                         {
                         // One unmanaged buffer per format. Its pointer is kept in the details
-                        // object, and nothing in this method frees it.
+                        // object; it is freed below only when the driver cannot describe it.
                         deets.pwfx = (AcmInterface.WAVEFORMATEX*)Marshal.AllocHGlobal((Int32)metric);
                         }
                         deets.cbwfx = metric;
@@ -353,21 +353,27 @@ namespace Valvidor.Audio.Acm
                         }
                         }
 
+                    // A format the driver cannot describe is not stored.
+                    if (res != (uint)AcmInterface.MMRESULT.SUCCESS)
+                        {
+                        Marshal.FreeHGlobal(aet.WaveFormatExPtr);
+                        continue;
+                        }
+
                     // Logged at level 3 under the audio category.
                     string ms = "AcmDriver " + this.ShortName +
                                     " FormatTag " + af.Tag.ToString();
                     ms += " - added format " + aet.Name;
                     m_logger.LogMessage(new UserMessage(UserMessage.Category.CAT_AUDIO, 3, ms));
 
-                    // The array grows by one for each format, so it ends up holding the sum of
-                    // every tag's FormatCount.
+                    // The array grows by one for each format the driver described.
                     Array.Resize(ref m_format_details, m_format_details.GetLength(0) + 1);
                     m_format_details[m_format_details.GetLength(0) - 1] = aet;
                     }
                 }
 
-            // Only the result of the last acmFormatDetails call counts; earlier failures still add
-            // their entries. With no formats at all, res is left from acmMetrics.
+            // Only the result of the last acmFormatDetails call counts; earlier failures only
+            // leave out their entries. With no formats at all, res is left from acmMetrics.
             return res == (uint)AcmInterface.MMRESULT.SUCCESS;
             }
 
