@@ -308,15 +308,16 @@ namespace Valvidor.Isofs
 				}
 			}
 
-			// Duplicates are checked against the local name, and a duplicate is skipped by
+			// Duplicates are checked against the requested name, and a duplicate is skipped by
 			// returning null.
-			if(root.Contains(DiskImageElement.NameType.Local,System.IO.Path.GetFileName(local)))
+			if(root.Contains(DiskImageElement.NameType.Local,name))
 				{
 				return null;
 				}
 			
 			m_dirty = true;
 			DiskImageFile newElem = new DiskImageFile(m_settings,local);
+			newElem.LocalName = name;
 			root.Add(newElem);
 			if(AddingFile != null)
 				{
@@ -336,6 +337,7 @@ namespace Valvidor.Isofs
 			 */
 			m_dirty = true;
 			DiskImageDirectory ret = new DiskImageDirectory(m_settings,local);
+			ret.LocalName = name;
 			root.Add(ret);
 			if(AddingDirectory != null)
 				{
@@ -449,9 +451,8 @@ namespace Valvidor.Isofs
 			{
 			foreach(char c in str)
 				{
-				// char.IsUpper and char.IsLower accept any Unicode letter of either case, so
-				// lowercase and non-ASCII letters pass this check.
-				if(!(char.IsDigit(c) || char.IsUpper(c) || char.IsLower(c)))
+				// d-characters: the digits, the uppercase letters A to Z and the underscore
+				if(!((c >= '0' && c <= '9') || (c >= 'A' && c <= 'Z') || (c == '_')))
 					{
 					return false;
 					}
@@ -462,7 +463,7 @@ namespace Valvidor.Isofs
 			{
 			foreach(char c in str)
 				{
-				if(!(char.IsDigit(c) || char.IsLower(c) || char.IsUpper(c) || (c == '.') || (c == ';')))
+				if(!((c >= '0' && c <= '9') || (c >= 'A' && c <= 'Z') || (c == '_') || (c == '.') || (c == ';')))
 					{
 					return false;
 					}

@@ -282,6 +282,15 @@ namespace Valvidor.Tests
             // the same file added again is left out
             Assert.Null(contents.Add("/names/2024", Path.Combine(dir, "2024")));
             Assert.Equal(locals.Length, added.Count);
+
+            // a file or folder takes the name its image path ends in
+            Assert.Equal("RENAMED.TXT;1", contents.Add("/names/renamed.txt", Path.Combine(dir, "2024")).GetName(DiskImageElement.NameType.ISO9660));
+            Assert.Equal("Other", contents.Add("/Other", Path.Combine(m_dir, "Sub Dir")).GetName(DiskImageElement.NameType.Joliet));
+
+            // d-characters are A to Z, 0 to 9 and the underscore
+            Assert.True(DiskImageContents.CheckValidDChars("A_B9"));
+            Assert.False(DiskImageContents.CheckValidDChars("a"));
+            Assert.False(DiskImageContents.CheckValidDChars("\u00C9"));
         }
 
         private class DropListView : DiskImageListView
