@@ -316,9 +316,7 @@ namespace Valvidor.Controls
         {
             ListViewItem i = new ListViewItem(d.GetName(m_nametype));
             i.Tag = d;
-            // The folder index from the icon manager is overwritten by index 0 on the next line.
             i.ImageIndex = m_icon_mgr.GetFolderIconIndex(string.Empty, false);
-            i.ImageIndex = 0;
             Items.Add(i);
         }
 
@@ -407,70 +405,78 @@ namespace Valvidor.Controls
             foreach (Control c in DisableControls)
                 c.Enabled = false;
             
-            // decide which directory to use as the destination
-            System.Drawing.Point local_point = this.PointToClient(new System.Drawing.Point(drgevent.X, drgevent.Y));
-            ListViewHitTestInfo info = this.HitTest(local_point);
-            DiskImageDirectory dest_dir;
-
-            // if we are over a directory use it, else use the current view
-            if (info.Item != null && info.Item.Tag is DiskImageDirectory)
-                dest_dir = (DiskImageDirectory)info.Item.Tag;
-            else
-                dest_dir = m_dir;
-
-
-            // add all the source elements
-            foreach (string s in source_names)
+            try
             {
-                // Each path is tried on its own, so one failure shows a message but does not stop
-                // the rest.
-                if (File.Exists(s))
-                {
-                    // it is a file
-                    string name = Path.GetFileName(s);
-                    // The image path is built with '/' from the destination's path in local names,
-                    // which the image looks it up by.
-                    string dest_path = dest_dir.GetPath(DiskImageElement.NameType.Local) + "/" + name;
-                    try
-                    {
-                        m_image.Add(dest_path, s);
-                    }
-                    catch (Exception ex)
-                    {
-                        string ss = "Error adding file '" + s + "' to image - " + ex.Message;
-                        MessageBox.Show(ss, "Error!", MessageBoxButtons.OK, MessageBoxIcon.Error);
-                    }
-                }
-                else if (System.IO.Directory.Exists(s))
-                {
-                    // add the directory
-                    string name = Path.GetFileName(s);
-                    string dest_path = dest_dir.GetPath(DiskImageElement.NameType.Local) + "/" + name;
-                    try
-                    {
-                        m_image.Add(dest_path, s);
-                    }
-                    catch (Exception ex)
-                    {
-                        string ss = "Error adding directory '" + s + "' to image - " + ex.Message;
-                        MessageBox.Show(ss, "Error!", MessageBoxButtons.OK, MessageBoxIcon.Error);
-                    }
-                }
+                // decide which directory to use as the destination
+                System.Drawing.Point local_point = this.PointToClient(new System.Drawing.Point(drgevent.X, drgevent.Y));
+                ListViewHitTestInfo info = this.HitTest(local_point);
+                DiskImageDirectory dest_dir;
+
+                // if we are over a directory use it, else use the current view
+                if (info.Item != null && info.Item.Tag is DiskImageDirectory)
+                    dest_dir = (DiskImageDirectory)info.Item.Tag;
                 else
+                    dest_dir = m_dir;
+
+                // with no directory shown there is nowhere to add them
+                if (dest_dir == null)
+                    return;
+
+                // add all the source elements
+                foreach (string s in source_names)
                 {
-                    // it is something else ignore it
-                    string ss = "The dropped element '" + s + "' does not exist";
-                    MessageBox.Show(ss, "Error!", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                    // Each path is tried on its own, so one failure shows a message but does not stop
+                    // the rest.
+                    if (File.Exists(s))
+                    {
+                        // it is a file
+                        string name = Path.GetFileName(s);
+                        // The image path is built with '/' from the destination's path in local names,
+                        // which the image looks it up by.
+                        string dest_path = dest_dir.GetPath(DiskImageElement.NameType.Local) + "/" + name;
+                        try
+                        {
+                            m_image.Add(dest_path, s);
+                        }
+                        catch (Exception ex)
+                        {
+                            string ss = "Error adding file '" + s + "' to image - " + ex.Message;
+                            MessageBox.Show(ss, "Error!", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                        }
+                    }
+                    else if (System.IO.Directory.Exists(s))
+                    {
+                        // add the directory
+                        string name = Path.GetFileName(s);
+                        string dest_path = dest_dir.GetPath(DiskImageElement.NameType.Local) + "/" + name;
+                        try
+                        {
+                            m_image.Add(dest_path, s);
+                        }
+                        catch (Exception ex)
+                        {
+                            string ss = "Error adding directory '" + s + "' to image - " + ex.Message;
+                            MessageBox.Show(ss, "Error!", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                        }
+                    }
+                    else
+                    {
+                        // it is something else ignore it
+                        string ss = "The dropped element '" + s + "' does not exist";
+                        MessageBox.Show(ss, "Error!", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                    }
                 }
+
+                // redraw the view of the current directory
+                Directory = m_dir;
             }
-
-            // redraw the view of the current directory
-            Directory = m_dir;
-
-            // restore the cursor and enable everything
-            Application.UseWaitCursor = false;
-            foreach (Control c in DisableControls)
-                c.Enabled = true;
+            finally
+            {
+                // restore the cursor and enable everything
+                Application.UseWaitCursor = false;
+                foreach (Control c in DisableControls)
+                    c.Enabled = true;
+            }
         }
 
         protected override void OnDragOver(System.Windows.Forms.DragEventArgs drgevent)
@@ -486,6 +492,12 @@ namespace Valvidor.Controls
 
         protected override void Dispose(bool disposing)
         {
+            if (disposing)
+            {
+                // let go of the image and the directory, whose events would keep this control alive
+                ImageCreator = null;
+                Directory = null;
+            }
             if (disposing && (components != null))
             {
                 components.Dispose();

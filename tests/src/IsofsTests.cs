@@ -320,6 +320,10 @@ namespace Valvidor.Tests
             {
                 view.IconManager = new ShellIconMgr();
                 view.ImageCreator = contents;
+
+                // a drop with no folder shown adds nothing and leaves no wait cursor
+                view.Drop(new[] { Path.Combine(m_dir, "dropped file.txt") });
+                Assert.False(Application.UseWaitCursor);
                 view.Directory = contents.RootDirectory;
                 Assert.Equal(new[] { "SUB_DIR", "A_B.TXT;1", "A_B000.TXT;1", "LONG_000.MAR;1" }, view.Items.Cast<ListViewItem>().Select(i => i.Text).OrderBy(t => t != "SUB_DIR").ThenBy(t => t, StringComparer.Ordinal));
                 Assert.Equal("SUB_DIR", view.Items[0].Text);
