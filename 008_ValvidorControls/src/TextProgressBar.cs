@@ -606,9 +606,9 @@ namespace Valvidor.Controls
                 int w = Width - 2;
                 Rectangle r = new Rectangle(1, 1, w / 2, height);
                 g.FillRectangle(b2, r);
-                // The right half begins at w / 2 with the full width w, so it reaches past the
-                // inner area; the outline is drawn earlier, so the overflow can cover it.
-                r = new Rectangle(w / 2, 1, w, height);
+                // The right half begins where the left half ends and fills the rest of the inner
+                // width.
+                r = new Rectangle(1 + w / 2, 1, w - w / 2, height);
                 g.FillRectangle(b1, r);
             }
 
@@ -644,6 +644,7 @@ namespace Valvidor.Controls
 
                 // draw it
                 g.DrawString(s, this.Font, b, target, vertical);
+                vertical.Dispose();
             }
         }
 
