@@ -426,8 +426,8 @@ namespace Valvidor.Controls
 
             // clean up
             b1.Dispose();
-            // b2 only exists in half-gradient mode, so it is disposed only then.
-            if (m_paint_mode == PaintingMode.HalfGradient)
+            // b2 only exists in the half-gradient modes, so it is disposed only then.
+            if (b2 != null)
                 b2.Dispose();
         }
 
@@ -471,7 +471,7 @@ namespace Valvidor.Controls
 
             // clean up
             b1.Dispose();
-            if (m_paint_mode == PaintingMode.HalfGradient)
+            if (b2 != null)
                 b2.Dispose();
         }
 
@@ -566,7 +566,7 @@ namespace Valvidor.Controls
 
             // clean up
             b1.Dispose();
-            if (m_paint_mode == PaintingMode.HalfGradient)
+            if (b2 != null)
                 b2.Dispose();
         }
 
@@ -614,7 +614,7 @@ namespace Valvidor.Controls
 
             // clean up
             b1.Dispose();
-            if (m_paint_mode == PaintingMode.HalfGradient)
+            if (b2 != null)
                 b2.Dispose();
         }
 
