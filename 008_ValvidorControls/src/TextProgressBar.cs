@@ -426,8 +426,8 @@ namespace Valvidor.Controls
 
             // clean up
             b1.Dispose();
-            // b2 only exists in half-gradient mode, so it is disposed only then.
-            if (m_paint_mode == PaintingMode.HalfGradient)
+            // b2 only exists in the half-gradient modes, so it is disposed only then.
+            if (b2 != null)
                 b2.Dispose();
         }
 
@@ -471,7 +471,7 @@ namespace Valvidor.Controls
 
             // clean up
             b1.Dispose();
-            if (m_paint_mode == PaintingMode.HalfGradient)
+            if (b2 != null)
                 b2.Dispose();
         }
 
@@ -566,7 +566,7 @@ namespace Valvidor.Controls
 
             // clean up
             b1.Dispose();
-            if (m_paint_mode == PaintingMode.HalfGradient)
+            if (b2 != null)
                 b2.Dispose();
         }
 
@@ -606,15 +606,15 @@ namespace Valvidor.Controls
                 int w = Width - 2;
                 Rectangle r = new Rectangle(1, 1, w / 2, height);
                 g.FillRectangle(b2, r);
-                // The right half begins at w / 2 with the full width w, so it reaches past the
-                // inner area; the outline is drawn earlier, so the overflow can cover it.
-                r = new Rectangle(w / 2, 1, w, height);
+                // The right half begins where the left half ends and fills the rest of the inner
+                // width.
+                r = new Rectangle(1 + w / 2, 1, w - w / 2, height);
                 g.FillRectangle(b1, r);
             }
 
             // clean up
             b1.Dispose();
-            if (m_paint_mode == PaintingMode.HalfGradient)
+            if (b2 != null)
                 b2.Dispose();
         }
 
@@ -644,6 +644,7 @@ namespace Valvidor.Controls
 
                 // draw it
                 g.DrawString(s, this.Font, b, target, vertical);
+                vertical.Dispose();
             }
         }
 

@@ -282,6 +282,15 @@ namespace Valvidor.Tests
             // the same file added again is left out
             Assert.Null(contents.Add("/names/2024", Path.Combine(dir, "2024")));
             Assert.Equal(locals.Length, added.Count);
+
+            // a file or folder takes the name its image path ends in
+            Assert.Equal("RENAMED.TXT;1", contents.Add("/names/renamed.txt", Path.Combine(dir, "2024")).GetName(DiskImageElement.NameType.ISO9660));
+            Assert.Equal("Other", contents.Add("/Other", Path.Combine(m_dir, "Sub Dir")).GetName(DiskImageElement.NameType.Joliet));
+
+            // d-characters are A to Z, 0 to 9 and the underscore
+            Assert.True(DiskImageContents.CheckValidDChars("A_B9"));
+            Assert.False(DiskImageContents.CheckValidDChars("a"));
+            Assert.False(DiskImageContents.CheckValidDChars("\u00C9"));
         }
 
         private class DropListView : DiskImageListView
@@ -311,6 +320,10 @@ namespace Valvidor.Tests
             {
                 view.IconManager = new ShellIconMgr();
                 view.ImageCreator = contents;
+
+                // a drop with no folder shown adds nothing and leaves no wait cursor
+                view.Drop(new[] { Path.Combine(m_dir, "dropped file.txt") });
+                Assert.False(Application.UseWaitCursor);
                 view.Directory = contents.RootDirectory;
                 Assert.Equal(new[] { "SUB_DIR", "A_B.TXT;1", "A_B000.TXT;1", "LONG_000.MAR;1" }, view.Items.Cast<ListViewItem>().Select(i => i.Text).OrderBy(t => t != "SUB_DIR").ThenBy(t => t, StringComparer.Ordinal));
                 Assert.Equal("SUB_DIR", view.Items[0].Text);
