@@ -127,6 +127,22 @@ namespace Valvidor.Tests
         }
 
         [Fact]
+        public void ImageOfOverTwoGigabytesCountsItsBytesOnADvdRw()
+        {
+            Drive drive = Open("DVD-RW:{0}/a.img");
+            string file = Path.Combine(m_dir, "big.iso");
+            using (FileStream fs = File.Create(file))
+            {
+                fs.SetLength(1050000L * 2048);
+            }
+            DiskBurnImage image = new DiskBurnImage(null);
+            image.AddTrack(new TrackBurnImage(TrackBurnImage.TrackType.Mode1Data, new FileDataSource(file)));
+            ulong size;
+            Assert.Null(drive.BurnDisk(drive.GetDefaultBurnOptions(), image, out size));
+            Assert.Equal(1050000UL * 2048, size);
+        }
+
+        [Fact]
         public void CdRwIsErasedAndBurnedAgain()
         {
             Drive drive = Open("CD-RW:{0}/a.img:2000");

@@ -481,7 +481,7 @@ namespace Valvidor.Burner.DVDminus
 
             er = m_drive.SendData(dg, d, true);
             // The reported byte count includes the padding added by rounding up to whole packets.
-            bytes = (ulong)(packets * 2048);
+            bytes = (ulong)packets * 2048;
             if (er != null)
             {
                 MyLogger.LogMessage(new UserMessage(UserMessage.Category.Informational,
