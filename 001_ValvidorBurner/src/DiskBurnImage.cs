@@ -193,6 +193,7 @@ namespace Valvidor.Burner
 			set
 			{
 				m_start_track = value;
+				UpdateTracks();
 			}
 		}
 
@@ -205,6 +206,7 @@ namespace Valvidor.Burner
 			set
 			{
 				m_start_sector = value;
+				UpdateTracks();
 			}
 		}
 
@@ -223,8 +225,9 @@ namespace Valvidor.Burner
 				long total = 0;
 
 				// CD-Text lead-in sectors are sent only for all-audio disks, matching the
-				// condition CreateCueSheet uses to add that source.
-				if (IsDiskPureAudio && HasCDText)
+				// condition CreateCueSheet uses to add that source; before a cue sheet has placed
+				// the lead-in there is none to count.
+				if (IsDiskPureAudio && HasCDText && m_cdtext_source != null)
 				{
 					total += m_cdtext_source.SectorCount;
 				}
@@ -522,20 +525,32 @@ namespace Valvidor.Burner
 
 		public void MoveTrackUp(TrackBurnImage t)
 		{
-			// No bounds check: moving the first track up or the last down makes Insert throw after
-			// the track has been removed. Track numbers and start sectors are not recomputed here.
+			// The first track stays first, and the last track stays last when moved down. Track
+			// numbers and start sectors follow the new order, as after an add.
 			int idx = m_tracks.IndexOf(t);
+
+			if (idx == 0)
+			{
+				return;
+			}
 
 			m_tracks.RemoveAt(idx);
 			m_tracks.Insert(idx - 1, t);
+			UpdateTracks();
 		}
 
 		public void MoveTrackDown(TrackBurnImage t)
 		{
 			int idx = m_tracks.IndexOf(t);
 
+			if (idx == m_tracks.Count - 1)
+			{
+				return;
+			}
+
 			m_tracks.RemoveAt(idx);
 			m_tracks.Insert(idx + 1, t);
+			UpdateTracks();
 		}
 
 		/// <summary>

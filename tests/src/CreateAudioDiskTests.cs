@@ -186,25 +186,33 @@ namespace Valvidor.Tests
             }
         }
 
+        /// <summary>
+        /// An audio track of sectors silent sectors, read from a WAV file through ACM.
+        /// </summary>
+        private TrackBurnImage AudioTrack(int sectors)
+        {
+            AcmReader reader = AcmReader.Create(new AcmManager(new Logger()), MakeWav(sectors + ".wav", new byte[sectors * 2352]));
+            short a, b, c, d;
+            Assert.True(reader.ScanInputFile(out a, out b, out c, out d));
+            return new TrackBurnImage(TrackBurnImage.TrackType.Audio, new AudioDataSource(reader));
+        }
+
         [Fact]
         public void CueSheetOfATwoTrackDiskHasPregapsMinimumLengthCdTextAndLeadOut()
         {
             DiskBurnImage image = new DiskBurnImage(null);
-            AcmManager mgr = new AcmManager(new Logger());
-            foreach (int sectors in new int[] { 100, 400 })
-            {
-                AcmReader reader = AcmReader.Create(mgr, MakeWav(sectors + ".wav", new byte[sectors * 2352]));
-                short a, b, c, d;
-                Assert.True(reader.ScanInputFile(out a, out b, out c, out d));
-                image.AddTrack(new TrackBurnImage(TrackBurnImage.TrackType.Audio, new AudioDataSource(reader)));
-            }
+            image.AddTrack(AudioTrack(100));
+            image.AddTrack(AudioTrack(400));
             image.AddCDTextLanguage(CDTextEncoderDecoder.LanguageType.English);
             image.AddCDTextField(new CDTextField(CDTextField.TextFieldType.Title, 0, new CDTextDataString("Two")));
             image.StartSector = -150;
             image.TargetMedia = DiskBurnImage.DiskTargetType.CD_SAO;
 
+            // The CD-Text lead-in counts in the data size once the cue sheet has placed it.
+            Assert.Equal(1000, image.DataToSend);
             object[] args = { (byte)1, new DataGenerator(null, 4, 65536), -11634L };
             byte[] sheet = (byte[])typeof(DiskBurnImage).GetMethod("CreateCueSheet", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(image, args);
+            Assert.Equal(1000 + 11484, image.DataToSend);
 
             byte[] expected =
             {
@@ -216,6 +224,29 @@ namespace Valvidor.Tests
                 0x01, 0xaa, 0x01, 0x01, 0, 0, 13, 25    // lead-out at 850
             };
             Assert.Equal(expected, sheet);
+        }
+
+        [Fact]
+        public void MovedTracksTakeTheNumbersAndStartsOfTheirNewPlaces()
+        {
+            DiskBurnImage image = new DiskBurnImage(null);
+            image.StartSector = -150;
+            image.StartTrack = 1;
+            image.TargetMedia = DiskBurnImage.DiskTargetType.CD_SAO;
+            TrackBurnImage first = AudioTrack(400);
+            TrackBurnImage second = AudioTrack(300);
+            image.AddTrack(first);
+            image.AddTrack(second);
+
+            // The first track cannot move up, nor the last down.
+            image.MoveTrackUp(first);
+            image.MoveTrackDown(second);
+            Assert.Equal(new TrackBurnImage[] { first, second }, image);
+
+            image.MoveTrackUp(second);
+            Assert.Equal(new TrackBurnImage[] { second, first }, image);
+            Assert.Equal(new int[] { 1, 2 }, new int[] { second.TrackNumber, first.TrackNumber });
+            Assert.Equal(new long[] { -150, 300 }, new long[] { second.StartSector, first.StartSector });
         }
 
         [Fact]
