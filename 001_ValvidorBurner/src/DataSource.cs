@@ -119,9 +119,23 @@ namespace Valvidor.Burner
 
 
 
-            if (!fr.ReadData(sector_size, lba))
+            try
 
-                throw new Exception("read error");
+            {
+
+                if (!fr.ReadData(sector_size, lba))
+
+                    throw new Exception("read error");
+
+            }
+
+            finally
+
+            {
+
+                fr.Close();
+
+            }
 
 
 
@@ -134,8 +148,6 @@ namespace Valvidor.Burner
                 ret++;
 
 
-
-            fr.Close();
 
             return ret;
 

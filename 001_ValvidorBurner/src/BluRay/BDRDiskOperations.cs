@@ -102,15 +102,17 @@ namespace Valvidor.Burner.BluRay
 
         public override DiskBurnOptions GetBurnOptions(DiskBurnOptions options)
         {
-            BDRBurnOptionsForm dlg = new BDRBurnOptionsForm(m_drive, (BDRDiskBurnOptions)options);
-            DialogResult u = dlg.ShowDialog();
-            if (u != DialogResult.OK)
+            using (BDRBurnOptionsForm dlg = new BDRBurnOptionsForm(m_drive, (BDRDiskBurnOptions)options))
             {
-                // A cancelled dialog keeps the options that were passed in, so the caller always
-                // receives a non-null result.
-                return options;
+                DialogResult u = dlg.ShowDialog();
+                if (u != DialogResult.OK)
+                {
+                    // A cancelled dialog keeps the options that were passed in, so the caller always
+                    // receives a non-null result.
+                    return options;
+                }
+                return dlg.Options;
             }
-            return dlg.Options;
         }
 
         public override DiskOperationError BurnDisk(DiskBurnOptions opts, DiskBurnImage d, out ulong bytes)
@@ -208,11 +210,9 @@ namespace Valvidor.Burner.BluRay
             dg.AddSource("data", d[0], lba, d[0].DataToSend);
 
             doe = m_drive.SendData(dg, d, true);
-            // The bytes are counted before the send result is checked, so a failed burn still
-            // reports the full image length.
-            bytes += (ulong)d.LengthSectors * 2048;
             if (doe != null)
                 return doe;
+            bytes += (ulong)d.LengthSectors * 2048;
 
             doe = m_drive.SynchronizeCache(true);
             if (doe != null)
