@@ -159,6 +159,8 @@ namespace Valvidor.Author {
             } else {
                 proc = Process.Start(path_name);
             }
+            // Exited runs on this form's thread, the one that uses m_processes.
+            proc.SynchronizingObject = this;
             // Exited is only raised with EnableRaisingEvents set. Without it, entries stay until
             // the HasExited check above finds them.
             proc.EnableRaisingEvents = true;

@@ -1,8 +1,10 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.Drawing;
 using System.IO;
 using System.Reflection;
+using System.Threading;
 using System.Windows.Forms;
 
 using Valvidor.Author;
@@ -14,6 +16,20 @@ namespace Valvidor.Tests
     public class AuthorTests
     {
         private const BindingFlags Private = BindingFlags.NonPublic | BindingFlags.Instance;
+
+        /// <summary>
+        /// The form's map of running programs, noting the thread that removes an entry.
+        /// </summary>
+        private class ProcessMap : Dictionary<string, Process>, IDictionary<string, Process>
+        {
+            public int RemovedOn;
+
+            bool IDictionary<string, Process>.Remove(string key)
+            {
+                RemovedOn = Thread.CurrentThread.ManagedThreadId;
+                return Remove(key);
+            }
+        }
 
         [Fact]
         public void HoveringATaskButtonShowsItsHelpText()
@@ -63,6 +79,27 @@ namespace Valvidor.Tests
             finally
             {
                 File.Delete(sibling);
+            }
+        }
+
+        [Fact]
+        public void AProgramThatExitsIsForgottenOnTheWindowsThread()
+        {
+            using (AuthorForm form = new AuthorForm())
+            {
+                ProcessMap map = new ProcessMap();
+                typeof(AuthorForm).GetField("m_processes", Private).SetValue(form, map);
+                form.Show();
+                MethodInfo run = typeof(AuthorForm).GetMethod("RunProgram", Private, null, new[] { typeof(string) }, null);
+                run.Invoke(form, new object[] { "DvdInfo.exe" });
+                DateTime end = DateTime.Now.AddSeconds(20);
+                while (map.Count > 0 && DateTime.Now < end)
+                {
+                    Application.DoEvents();
+                    Thread.Sleep(10);
+                }
+                Assert.Empty(map);
+                Assert.Equal(Thread.CurrentThread.ManagedThreadId, map.RemovedOn);
             }
         }
     }
