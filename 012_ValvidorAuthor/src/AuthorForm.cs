@@ -169,8 +169,8 @@ namespace Valvidor.Author {
         }
 
         /// <summary>
-        /// Matches the process by reference. A sender not in the map, such as a second call for the
-        /// same process, removes nothing.
+        /// Matches the process by reference, then removes and disposes it. A sender not in the map,
+        /// such as a second call for the same process, removes nothing.
         /// </summary>
         private void ProgramExited(object sender, EventArgs args) {
             string path_name = "";
@@ -181,6 +181,7 @@ namespace Valvidor.Author {
                 }
             }
             if (path_name != "") {
+                m_processes[path_name].Dispose();
                 m_processes.Remove(path_name);
             }
         }
@@ -241,6 +242,7 @@ namespace Valvidor.Author {
         private void ShowModules_Click(object sender, System.EventArgs e) {
             Valvidor.Controls.ModuleVersionForm frm = new Valvidor.Controls.ModuleVersionForm(this.GetVersion());
             frm.ShowDialog();
+            frm.Dispose();
         }
 
         // Settings
