@@ -116,10 +116,12 @@ namespace Valvidor.Tests
         public void ADiskIsCopiedToABlankDiskInTheSameDrive()
         {
             CopyDiskForm form = Open("E=CD-ROM:{1},CD-R:{0}/copy.img");
-            string temp = Path.Combine(m_dir, "temp.img");
+            // In the system's temporary folder the name is of a file made for it.
+            string temp = (string)typeof(CopyDiskForm).GetMethod("FindTempImageName", Private).Invoke(form, null);
             Assert.Null(Step(form, "CopyDiskToImage", @"\\.\E:", temp));
             Assert.Null(Step(form, "EjectDisk", @"\\.\E:"));
             Assert.Null(Step(form, "CopyImageToDisk", temp, @"\\.\E:"));
+            File.Delete(temp);
             Assert.Null(Step(form, "EjectDisk", @"\\.\E:"));
 
             // The tray is back at the pressed disc; the copy is the next one.
