@@ -159,6 +159,8 @@ namespace Valvidor.Author {
             } else {
                 proc = Process.Start(path_name);
             }
+            // Exited runs on this form's thread, the one that uses m_processes.
+            proc.SynchronizingObject = this;
             // Exited is only raised with EnableRaisingEvents set. Without it, entries stay until
             // the HasExited check above finds them.
             proc.EnableRaisingEvents = true;
@@ -167,8 +169,8 @@ namespace Valvidor.Author {
         }
 
         /// <summary>
-        /// Matches the process by reference. A sender not in the map, such as a second call for the
-        /// same process, removes nothing.
+        /// Matches the process by reference, then removes and disposes it. A sender not in the map,
+        /// such as a second call for the same process, removes nothing.
         /// </summary>
         private void ProgramExited(object sender, EventArgs args) {
             string path_name = "";
@@ -179,6 +181,7 @@ namespace Valvidor.Author {
                 }
             }
             if (path_name != "") {
+                m_processes[path_name].Dispose();
                 m_processes.Remove(path_name);
             }
         }
@@ -239,6 +242,7 @@ namespace Valvidor.Author {
         private void ShowModules_Click(object sender, System.EventArgs e) {
             Valvidor.Controls.ModuleVersionForm frm = new Valvidor.Controls.ModuleVersionForm(this.GetVersion());
             frm.ShowDialog();
+            frm.Dispose();
         }
 
         // Settings
