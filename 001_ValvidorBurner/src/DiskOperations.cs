@@ -114,7 +114,7 @@ namespace Valvidor.Burner
             DataGenerator dg = new DataGenerator(MyLogger, 64, MyDevice.MaximumTransferLength, align, 0, (align > 0) ? 2048 : 0);
             dg.AddSource("data", d[0], lba, d[0].DataToSend);
             DiskOperationError doe = m_drive.SendData(dg, d, true);
-            bytes = (ulong)d.LengthSectors * 2048;
+            bytes = (doe == null) ? (ulong)d.LengthSectors * 2048 : 0;
             if (doe != null)
             {
                 return doe;

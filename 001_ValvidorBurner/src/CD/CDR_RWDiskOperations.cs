@@ -341,15 +341,15 @@ namespace Valvidor.Burner.CD
 
                 ulong b;
 
-                // The track's bytes are added before its error is checked, so the total includes a
+                // The track's bytes are added after its error is checked, so the total leaves out a
                 // failed track.
                 doe = WriteTrack(t, isBurnProofOn, opts.IsMultiSession,  out b, i == 0);
-
-                bytes += b;
 
                 if (doe != null)
 
                     return doe;
+
+                bytes += b;
 
             }
 
@@ -677,18 +677,6 @@ namespace Valvidor.Burner.CD
 
 
 
-            // Audio sectors carry 2352 bytes and data sectors carry 2048, so 1000 sectors count as
-            // 2,352,000 or 2,048,000 bytes. The count is set before the send result is checked.
-            if (d.IsDiskPureAudio)
-
-                bytes = (ulong) (d.LengthSectors * 2352);
-
-            else
-
-                bytes = (ulong) (d.LengthSectors * 2048);
-
-
-
             if (doe != null)
 
             {
@@ -700,6 +688,18 @@ namespace Valvidor.Burner.CD
                 return doe;
 
             }
+
+
+
+            // Audio sectors carry 2352 bytes and data sectors carry 2048, so 1000 sectors count as
+            // 2,352,000 or 2,048,000 bytes.
+            if (d.IsDiskPureAudio)
+
+                bytes = (ulong) (d.LengthSectors * 2352);
+
+            else
+
+                bytes = (ulong) (d.LengthSectors * 2048);
 
 
 

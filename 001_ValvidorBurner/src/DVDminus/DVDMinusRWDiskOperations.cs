@@ -318,9 +318,6 @@ namespace Valvidor.Burner.DVDminus
             dg.AddSource("data", d[0], sector, d[0].DataToSend);
 
             er = m_drive.SendData(dg, d, true);
-            // The byte count is based on the image length, not on what was actually sent, so it is
-            // set even when the send fails.
-            bytes = (ulong)(d.LengthSectors * 2048);
             if (er != null)
             {
                 // The session is closed after a failed write so the disc is left readable; the
@@ -328,6 +325,8 @@ namespace Valvidor.Burner.DVDminus
                 m_drive.CloseTrackSession(Device.CloseTrackSessionType.CloseSession, 0);
                 return er;
             }
+            // The byte count is based on the image length, not on what was actually sent.
+            bytes = (ulong)(d.LengthSectors * 2048);
 
             er = m_drive.SynchronizeCache(true);
             if (er != null)
@@ -480,8 +479,6 @@ namespace Valvidor.Burner.DVDminus
             dg.AddSource("data", d[0], d.StartSector, d[0].DataToSend);
 
             er = m_drive.SendData(dg, d, true);
-            // The reported byte count includes the padding added by rounding up to whole packets.
-            bytes = (ulong)packets * 2048;
             if (er != null)
             {
                 MyLogger.LogMessage(new UserMessage(UserMessage.Category.Informational,
@@ -489,6 +486,8 @@ namespace Valvidor.Burner.DVDminus
                 m_drive.CloseTrackSession(Device.CloseTrackSessionType.CloseSession, 0);
                 return er;
             }
+            // The reported byte count includes the padding added by rounding up to whole packets.
+            bytes = (ulong)packets * 2048;
 
             er = m_drive.SynchronizeCache(true);
             if (er != null)
