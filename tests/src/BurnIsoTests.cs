@@ -20,11 +20,12 @@ namespace Valvidor.Tests
         private string m_dir = Path.Combine(Path.GetTempPath(), "burniso-" + Guid.NewGuid().ToString("N"));
         private BurnIsoForm m_form;
         private List<string> m_boxes = new List<string>();
-        private System.Windows.Forms.Timer m_answer = new System.Windows.Forms.Timer();
+        private System.Windows.Forms.Timer m_answer;
 
         public void Dispose()
         {
-            m_answer.Dispose();
+            if (m_answer != null)
+                m_answer.Dispose();
             if (m_form != null)
                 m_form.Dispose();
             Environment.SetEnvironmentVariable("VALVIDOR_DRIVES", null);
@@ -42,23 +43,11 @@ namespace Valvidor.Tests
             m_form = new BurnIsoForm("");
             m_form.Show();
             Field<DriveSelector>("DeviceSelector").SelectByDriveLetter("E:");
-            m_answer.Interval = 50;
-            m_answer.Tick += Answer;
-            m_answer.Start();
-        }
-
-        private void Answer(object sender, EventArgs e)
-        {
-            foreach (Form f in Application.OpenForms)
+            m_answer = MessageBoxes.Answer((caption, text) =>
             {
-                FieldInfo text = f.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance);
-                if (text != null && f.Visible)
-                {
-                    m_boxes.Add(f.Text + ": " + text.GetValue(f));
-                    f.DialogResult = (f.Text == "Erase") ? DialogResult.Yes : DialogResult.OK;
-                    return;
-                }
-            }
+                m_boxes.Add(caption + ": " + text);
+                return (caption == "Erase") ? DialogResult.Yes : DialogResult.OK;
+            });
         }
 
         private T Field<T>(string name)

@@ -62,22 +62,11 @@ namespace Valvidor.Tests
         /// </summary>
         private void Call(CreateAudioDiskForm form, Func<bool> until, string method, params object[] args)
         {
-            System.Windows.Forms.Timer closer = new System.Windows.Forms.Timer();
-            closer.Interval = 50;
-            closer.Tick += delegate
+            System.Windows.Forms.Timer closer = MessageBoxes.Answer((caption, text) =>
             {
-                foreach (Form f in Application.OpenForms)
-                {
-                    FieldInfo text = f.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance);
-                    if (text != null && f.Visible)
-                    {
-                        m_messages.Add((string)text.GetValue(f));
-                        f.DialogResult = DialogResult.OK;
-                        break;
-                    }
-                }
-            };
-            closer.Start();
+                m_messages.Add(text);
+                return DialogResult.OK;
+            });
             typeof(CreateAudioDiskForm).GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, args);
             for (DateTime end = DateTime.Now.AddSeconds(60); !until() && DateTime.Now < end; Thread.Sleep(10))
             {

@@ -183,35 +183,12 @@ namespace Valvidor.Tests
             Assert.Equal(40000, FormattedSize());
         }
 
-        /// <summary>
-        /// Answers each message box over form as the user does, noting its caption in boxes.
-        /// </summary>
-        private static Timer Answer(EraseDiskForm form, List<string> boxes)
-        {
-            Timer answer = new Timer();
-            answer.Interval = 50;
-            answer.Tick += delegate
-            {
-                foreach (Form f in Application.OpenForms)
-                {
-                    if (f != form && f.Visible)
-                    {
-                        boxes.Add(f.Text);
-                        f.DialogResult = DialogResult.OK;
-                        return;
-                    }
-                }
-            };
-            answer.Start();
-            return answer;
-        }
-
         [Fact]
         public void ClosingTheWindowMidFormatLetsTheFormatFinish()
         {
             EraseDiskForm form = Open("DVD-RAM:{0}/ram.img:40000");
             List<string> boxes = new List<string>();
-            using (Answer(form, boxes))
+            using (MessageBoxes.Answer((caption, text) => { boxes.Add(caption); return DialogResult.OK; }))
             {
                 form.Show();
                 Field<Button>(form, "Erase").PerformClick();
@@ -226,7 +203,7 @@ namespace Valvidor.Tests
         {
             EraseDiskForm form = Open("DVD-RAM:{0}/ram.img:40000");
             List<string> boxes = new List<string>();
-            using (Answer(form, boxes))
+            using (MessageBoxes.Answer((caption, text) => { boxes.Add(caption); return DialogResult.OK; }))
             {
                 Call(form, "EraseWorker_RunWorkerCompleted", null, new System.ComponentModel.RunWorkerCompletedEventArgs(null, new InvalidOperationException("no capacity"), false));
             }
