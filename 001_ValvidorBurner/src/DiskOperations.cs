@@ -114,11 +114,12 @@ namespace Valvidor.Burner
             DataGenerator dg = new DataGenerator(MyLogger, 64, MyDevice.MaximumTransferLength, align, 0, (align > 0) ? 2048 : 0);
             dg.AddSource("data", d[0], lba, d[0].DataToSend);
             DiskOperationError doe = m_drive.SendData(dg, d, true);
-            bytes = (doe == null) ? (ulong)d.LengthSectors * 2048 : 0;
+            bytes = 0;
             if (doe != null)
             {
                 return doe;
             }
+            bytes = (ulong)d.LengthSectors * 2048;
             return m_drive.SynchronizeCache(true);
         }
     }

@@ -49,20 +49,16 @@ namespace Valvidor.DvdReader
             {
                 if (!ReadVideoManagerInfoManagement(ifsStrm))
                 {
-                    ifsStrm.Close();
                     return false;
                 }
                 if (!ReadVideoManagerPartOfTitleSearch(ifsStrm))
                 {
-                    ifsStrm.Close();
                     return false;
                 }
                 if (!ReadVideoManagerProgramChainUnits(ifsStrm))
                 {
-                    ifsStrm.Close();
                     return false;
                 }
-                ifsStrm.Close();
                 return true;
             }
         }
