@@ -83,7 +83,7 @@ namespace Valvidor.Audio.Acm
                     AcmInterface.ACM_STREAMSIZEF_SOURCE);
                 if (res != (uint)AcmInterface.MMRESULT.SUCCESS)
                     {
-                    throw new AcmConversonException("acmStreamSize", res);
+                    throw new AcmConversionException("acmStreamSize", res);
                     }
                 }
 
@@ -106,7 +106,7 @@ namespace Valvidor.Audio.Acm
             res = AcmInterface.acmStreamPrepareHeader(m_stream, h, 0);
             if (res != (uint)AcmInterface.MMRESULT.SUCCESS)
                 {
-                throw new AcmConversonException("acmStreamPrepareHeader", res);
+                throw new AcmConversionException("acmStreamPrepareHeader", res);
                 }
 
             m_src_used = 0;
@@ -192,7 +192,7 @@ namespace Valvidor.Audio.Acm
                     AcmInterface.ACM_STREAMCONVERTF_END : AcmInterface.ACM_STREAMCONVERTF_BLOCKALIGN);
                 if (res != (uint)AcmInterface.MMRESULT.SUCCESS)
                     {
-                    throw new AcmConversonException("acmStreamConvert", res);
+                    throw new AcmConversionException("acmStreamConvert", res);
                     }
 
                 int used = (int)h->cbSrcLengthUsed;

@@ -7,12 +7,12 @@ namespace Valvidor.Audio.Acm
     /// Carries the name of the failing ACM function and the result code it returned, so the caller
     /// can tell which step failed.
     /// </summary>
-    class AcmConversonException : Exception
+    class AcmConversionException : Exception
         {
         public uint MMResult;
         public string Function;
 
-        public AcmConversonException(string function, uint result) : 
+        public AcmConversionException(string function, uint result) : 
             base("error returned from ACM function '" + function + "' - code " + result.ToString())
             {
             this.Function = function;
