@@ -292,7 +292,7 @@ namespace Valvidor.Author {
         private void HelpText_ButtonHelpRequested(object sender, HelpEventArgs args) {
             if (sender is TaskButton) {
                 TaskButton button = (TaskButton)sender;
-                Help.ShowHelp(this, GetHelpFilePath(), HelpNavigator.KeywordIndex, (object)button.DescriptionText);
+                Help.ShowHelp(this, GetHelpFilePath(), HelpNavigator.KeywordIndex, button.DescriptionText);
             } else {
                 Help.ShowHelp(this, GetHelpFilePath(), HelpNavigator.TableOfContents);
             }
