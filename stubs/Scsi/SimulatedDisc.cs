@@ -125,12 +125,12 @@ namespace Valvidor.Scsi
         {
             get
             {
-                double[] x = s_speeds[m_kind];
-                double one = IsCD ? 176.4 : IsBD ? 4495.5 : 1385;
-                int[] speeds = new int[x.Length];
-                for (int i = 0; i < x.Length; i++)
+                double[] multiples = s_speeds[m_kind];
+                double baseSpeed = IsCD ? 176.4 : IsBD ? 4495.5 : 1385;
+                int[] speeds = new int[multiples.Length];
+                for (int i = 0; i < multiples.Length; i++)
                 {
-                    speeds[i] = (int)(x[i] * one);
+                    speeds[i] = (int)(multiples[i] * baseSpeed);
                 }
                 return speeds;
             }
@@ -151,7 +151,10 @@ namespace Valvidor.Scsi
             get { return Profile >= 0x40; }
         }
 
-        public bool IsRewritable
+        /// <summary>
+        /// The kinds BLANK works on: CD-RW, DVD-RW.
+        /// </summary>
+        public bool Blankable
         {
             get { return m_kind == 2 || m_kind == 3; }
         }
@@ -161,7 +164,7 @@ namespace Valvidor.Scsi
         /// </summary>
         public bool Erasable
         {
-            get { return IsRewritable || m_kind == 5 || m_kind == 6 || m_kind == 8; }
+            get { return Blankable || m_kind == 5 || m_kind == 6 || m_kind == 8; }
         }
 
         /// <summary>
