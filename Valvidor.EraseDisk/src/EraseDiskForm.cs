@@ -512,15 +512,15 @@ namespace Valvidor.EraseDisk
 			Timer timer                   = (Timer)sender;
 			// Tag is set to the form in Erase_Click, which lets this static handler reach the
 			// instance.
-			EraseDiskForm m      = (EraseDiskForm)timer.Tag;
+			EraseDiskForm form   = (EraseDiskForm)timer.Tag;
 
-			if (m.InvokeRequired)
+			if (form.InvokeRequired)
 			{
-				m.Invoke(new TimerTickDelegate(m.TimerTick));
+				form.Invoke(new TimerTickDelegate(form.TimerTick));
 			}
 			else
 			{
-				m.TimerTick();
+				form.TimerTick();
 			}
 		}
 
@@ -621,20 +621,20 @@ namespace Valvidor.EraseDisk
 
 			if (m_drive.CurrentProfile == Drive.SupportedProfiles.BDRE)
 			{
-				long l1;
-				long l2;
-				long l3;
+				long small;
+				long middle;
+				long large;
 
 				BDREGroup.Visible = true;
 				Erase.Text        = "Format";
 				Erase.Enabled     = true;
 
-				m_drive.GetBDRELogicalDiskSizes(out l1, out l2, out l3);
+				m_drive.GetBDRELogicalDiskSizes(out small, out middle, out large);
 
 				UserDataAreaSize.Items.Clear();
-				UserDataAreaSize.Items.Add(l1.ToString());
-				UserDataAreaSize.Items.Add(l2.ToString());
-				UserDataAreaSize.Items.Add(l3.ToString());
+				UserDataAreaSize.Items.Add(small.ToString());
+				UserDataAreaSize.Items.Add(middle.ToString());
+				UserDataAreaSize.Items.Add(large.ToString());
 
 				// Index 1 picks the middle of the three sizes returned by GetBDRELogicalDiskSizes.
 				UserDataAreaSize.SelectedIndex = 1;
@@ -652,7 +652,7 @@ namespace Valvidor.EraseDisk
 				m_drive.Device.LogSenseState = true;
 
 				// An unformatted disk forces the rescan option and disables the other two. This
-				// runs after the default at 576, so it overrides it.
+				// runs after the default above, so it overrides it.
 				if (disk_info.DiskStatus == DiskInformation.DiskStatusType.Unformatted)
 				{
 					radioButton3.Checked = true; // rescan for defects
