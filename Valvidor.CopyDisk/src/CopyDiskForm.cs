@@ -467,7 +467,7 @@ namespace Valvidor.CopyDisk
 						break;
 
 					case CopySteps.Swap:
-						error = PropmtUserToSwapDisks(m_drive_name);
+						error = PromptUserToSwapDisks(m_drive_name);
 						break;
 
 					case CopySteps.RemoveImage:
@@ -520,7 +520,7 @@ namespace Valvidor.CopyDisk
 
 		private delegate void PromptDiskSwapDelegate(string drive);
 
-		private DiskOperationError PropmtUserToSwapDisks(string diskname)
+		private DiskOperationError PromptUserToSwapDisks(string diskname)
 		{
 			m_swapped_state = DiskSwapStatus.Waiting;
 
