@@ -13,6 +13,7 @@ namespace Valvidor.BurnIso
   using Valvidor.Scsi;
   using Valvidor.Burner;
   using Valvidor.Controls;
+  using Valvidor.DiskImage;
 
   internal static class Program
   {
@@ -616,7 +617,7 @@ namespace Valvidor.BurnIso
       // The division truncates, so a trailing partial sector is not counted; for example, a
       // 4097-byte file counts as 2 sectors of 2048 bytes. The comparison is strict, so an image
       // that exactly equals the capacity is refused. After a failed erase nothing is burned.
-      if (status == null && (fi.Length / 2048) < m_drive.WritableCapacityInSectors)
+      if (status == null && (fi.Length / DiskContents.SectorSize) < m_drive.WritableCapacityInSectors)
       {
         DiskBurnImage image = new DiskBurnImage(m_logger);
         FileDataSource source = new FileDataSource(m_isofile);
@@ -833,9 +834,9 @@ namespace Valvidor.BurnIso
       if (m_drive == null)
       {
         string msg = "No Drive Selected";
-        string cat = "Cannot Set Burn Options";
+        string caption = "Cannot Set Burn Options";
 
-        MessageBox.Show(msg, cat, MessageBoxButtons.OK, MessageBoxIcon.Information);
+        MessageBox.Show(msg, caption, MessageBoxButtons.OK, MessageBoxIcon.Information);
         return;
       }
 
