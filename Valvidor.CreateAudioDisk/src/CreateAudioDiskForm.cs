@@ -16,7 +16,7 @@ namespace Valvidor.CreateAudioDisk
 {
     /// <summary>
     /// Main window: WAV and MP3 files become the audio tracks of a disk, the property grid edits
-    /// the disk's CD-Text, and Burn Disk writes both session at once to the CD in the selected
+    /// the disk's CD-Text, and Burn Disk writes both, session at once, to the CD in the selected
     /// drive on a worker thread while the GUI thread shows the progress.
     /// </summary>
     public class CreateAudioDiskForm : ValvidorBurnBaseForm
