@@ -602,12 +602,12 @@ namespace Valvidor.Isofs
         {
             int ver;
             // A missing or non-numeric version sorts as 0.
-            int colon = n.LastIndexOf(';');
-            if (colon == -1)
+            int semicolon = n.LastIndexOf(';');
+            if (semicolon == -1)
             {
                 return 0;
             }
-            if (!Int32.TryParse(n.Substring(colon + 1), out ver))
+            if (!Int32.TryParse(n.Substring(semicolon + 1), out ver))
             {
                 return 0;
             }

@@ -468,15 +468,15 @@ namespace Valvidor.Isofs
         {
             // Builds a format such as "D2", so the index is zero-padded to exactly replace digits.
             String s = "D" + replace.ToString();
-            int newlen = 1;
+            int candidates = 1;
             for (int i = 0; i < replace; i++)
             {
-                newlen *= 10;
+                candidates *= 10;
             }
             // The name must be at least maxlen - replace characters long, or Substring throws.
             String shortname = name.Substring(0, maxlen - replace);
             // Tries 10^replace candidates, e.g. replace 2 tries "ABCDEF00" through "ABCDEF99".
-            for (int i = 0; i < newlen; i++)
+            for (int i = 0; i < candidates; i++)
             {
                 result = shortname + i.ToString(s);
                 // Only siblings whose names are already mapped are compared.

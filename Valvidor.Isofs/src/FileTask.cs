@@ -34,35 +34,35 @@ namespace Valvidor.Isofs
 
 				// Ceiling division. For example, 524288 blocks gives 1 full segment plus a
 				// remainder, so 2 extents.
-				long blocks = elem.FileSizeInBlocks / BlocksPerAllocationSegment;
+				long extents = elem.FileSizeInBlocks / BlocksPerAllocationSegment;
 				if((elem.FileSizeInBlocks % BlocksPerAllocationSegment) != 0)
-					blocks++;
+					extents++;
 
 				long total_blocks = elem.FileSizeInBlocks;
 				long total_bytes = elem.FileSizeInBytes;
 				// An empty file still gets one zero-length extent at the current block, so it
 				// always has an entry at index 0.
-				if(blocks != 0)
+				if(extents != 0)
 					{
-					for(int i = 0 ; i < blocks ; i++)
+					for(int i = 0 ; i < extents ; i++)
 						{
-						long bytes_sea = total_bytes;
-						long blocks_sa = total_blocks;
+						long extent_bytes = total_bytes;
+						long extent_blocks = total_blocks;
 						// Every segment except the last is full. Its byte count is the segment's
 						// blocks times 2048, and the last segment takes the remaining bytes, which
 						// may be a partial block.
-						if(blocks_sa > BlocksPerAllocationSegment)
+						if(extent_blocks > BlocksPerAllocationSegment)
 							{
-							blocks_sa = BlocksPerAllocationSegment;
-							bytes_sea = blocks_sa * 2048;
+							extent_blocks = BlocksPerAllocationSegment;
+							extent_bytes = extent_blocks * 2048;
 							}
 						// This extent starts at the running block counter, which then advances
 						// past it, so files are placed one after another in list order.
-						ExtentAd new_extent = new ExtentAd(info.CurrentBlock,bytes_sea);
+						ExtentAd new_extent = new ExtentAd(info.CurrentBlock,extent_bytes);
 						elem.SetFileExtent(DiskImageFile.FileLocationType.DataLocation,i,new_extent);
-						info.CurrentBlock += blocks_sa;
-						total_bytes -= bytes_sea;
-						total_blocks -= blocks_sa;
+						info.CurrentBlock += extent_blocks;
+						total_bytes -= extent_bytes;
+						total_blocks -= extent_blocks;
 						}
 					}
 				else
