@@ -68,7 +68,7 @@ namespace Valvidor.Isofs
             strm.WriteUint8(2);
             strm.WriteUint8(0);
             strm.WriteUint8(0);
-            strm.WriteUint16Both((ushort)1);
+            strm.WriteUint16Both(1);
             strm.WriteUint8(1);
             strm.WriteUint8(name);
             return true;

@@ -339,7 +339,7 @@ namespace Valvidor.Isofs
         /// </summary>
         /// <param name="settings">characteristics of the ISO fs being created</param>
         /// <param name="s">name to remove bad chars from</param>
-        /// <param name="valid">the charc</param>
+        /// <param name="valid">the valid characters</param>
         /// <returns>string with bad chars removed</returns>
         protected String RemoveIllegalCharacters(IsoJolietImageSettings settings, String s, String valid)
         {
@@ -365,12 +365,11 @@ namespace Valvidor.Isofs
             if (settings.AllowNonISOChars == false)
             {
                 /* nope - convert */
-                char c, newc;
+                char newc;
                 // Each character outside the valid set becomes '_', so the output length always
                 // equals the input length.
-                foreach (char c2 in use)
+                foreach (char c in use)
                 {
-                    c = c2;
                     newc = c;
                     if (valid.IndexOf(c) == -1)
                     {
@@ -630,8 +629,7 @@ namespace Valvidor.Isofs
         private String GetJolietName()
         {
             /* its the same as the local name */
-            String name = GetLocalName();
-            return name;
+            return GetLocalName();
         }
     }
 }

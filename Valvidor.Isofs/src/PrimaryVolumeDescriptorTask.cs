@@ -76,7 +76,7 @@ namespace Valvidor.Isofs
 			AddRegid(ref buff,UdfDescriptorTask.RegIdType.DeveloperID_1);
 			AddZeros(ref buff,64);
 			AddInt(ref buff,0);
-			AddShort(ref buff,(short)0);
+			AddShort(ref buff,0);
 			AddZeros(ref buff,22);
 			return WriteDescriptor(strm,1,2,buff);
 			}
