@@ -108,18 +108,18 @@ namespace Valvidor.Controls
         /// The handler is moved from the old image to the new one so removals and renames are
         /// tracked for the current image only.
         /// </summary>
-        public DiskImageContents ImageCreator
+        public DiskImageContents ImageContents
         {
             get { return (m_image); }
             set 
             {
                 if (m_image != null)
-                    m_image.ImageChanged -= new EventHandler<ImageChangedEventArgs>(Creator_ImageChanged);
+                    m_image.ImageChanged -= new EventHandler<ImageChangedEventArgs>(Contents_ImageChanged);
 
                 m_image = value;
 
                 if (m_image != null)
-                    m_image.ImageChanged += new EventHandler<ImageChangedEventArgs>(Creator_ImageChanged);
+                    m_image.ImageChanged += new EventHandler<ImageChangedEventArgs>(Contents_ImageChanged);
             }
         }
 
@@ -240,7 +240,7 @@ namespace Valvidor.Controls
         /// Only removals and renames of items currently shown are applied; other changes and
         /// elements not in view are ignored.
         /// </summary>
-        private void Creator_ImageChanged(object sender, ImageChangedEventArgs args)
+        private void Contents_ImageChanged(object sender, ImageChangedEventArgs args)
         {
             // we have to update our list items on changes
             ListViewItem i = FindItemByElem(args.Element);
@@ -495,7 +495,7 @@ namespace Valvidor.Controls
             if (disposing)
             {
                 // let go of the image and the directory, whose events would keep this control alive
-                ImageCreator = null;
+                ImageContents = null;
                 Directory = null;
             }
             if (disposing && (components != null))

@@ -319,7 +319,7 @@ namespace Valvidor.Tests
             using (DropListView view = new DropListView())
             {
                 view.IconManager = new ShellIconMgr();
-                view.ImageCreator = contents;
+                view.ImageContents = contents;
 
                 // a drop with no folder shown adds nothing and leaves no wait cursor
                 view.Drop(new[] { Path.Combine(m_dir, "dropped file.txt") });

@@ -77,7 +77,7 @@ namespace Valvidor.Examples
             m_view = new DiskImageListView();
             m_view.Dock = DockStyle.Fill;
             m_view.IconManager = new ShellIconMgr();
-            m_view.ImageCreator = m_contents;
+            m_view.ImageContents = m_contents;
             m_view.Directory = m_contents.RootDirectory;
             m_view.DisableControls.Add(bar);
 
