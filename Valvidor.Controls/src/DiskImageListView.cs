@@ -393,8 +393,7 @@ namespace Valvidor.Controls
             // Only a list of dropped file system paths is handled; any other drag data gives null
             // and nothing happens.
             base.OnDragDrop(drgevent);
-            Object o = drgevent.Data.GetData(DataFormats.FileDrop, true);
-            string[] source_names = (string[])o;
+            string[] source_names = (string[])drgevent.Data.GetData(DataFormats.FileDrop, true);
 
             // nothing usable was dropped
             if (source_names == null)

@@ -80,7 +80,6 @@ namespace Valvidor.Controls
                         // only look as elements that aren't blank spaces
                         while(r.NodeType == XmlNodeType.Element && (r.LocalName == "HelpTag" || r.LocalName == "HelpText"))
                         {
-                            var type = r.SchemaInfo;
                             // A HelpTag sets the key for the HelpText elements that follow; a
                             // repeated tag overwrites the earlier text.
                             if (r.LocalName == "HelpTag")

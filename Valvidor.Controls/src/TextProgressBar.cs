@@ -377,8 +377,7 @@ namespace Valvidor.Controls
             Brush b2 = null;
 
             // calc the percentage of the number of stripes
-            long stripes = (max * (Value - Minimum)) / (Maximum - Minimum);
-            num_stripes = (int)stripes;
+            num_stripes = (int)((max * (Value - Minimum)) / (Maximum - Minimum));
 
             // the solid one is easy, just setup the brush
             if (m_paint_mode == PaintingMode.Solid)
@@ -518,8 +517,7 @@ namespace Valvidor.Controls
             Brush b2 = null;
 
             // calc the percentage of the number of stripes
-            long stripes = (max * (Value - Minimum)) / (Maximum - Minimum);
-            num_stripes = (int)stripes;
+            num_stripes = (int)((max * (Value - Minimum)) / (Maximum - Minimum));
 
             // the solid one is easy, just setup the brush
             if (m_paint_mode == PaintingMode.Solid)
@@ -592,8 +590,7 @@ namespace Valvidor.Controls
             }
 
             // get the height of this bar 
-            long h = ((Height - 2) * (Value - Minimum)) / (Maximum - Minimum);
-            int height = (int)h;
+            int height = (int)(((Height - 2) * (Value - Minimum)) / (Maximum - Minimum));
             if (m_paint_mode == PaintingMode.Solid || m_paint_mode == PaintingMode.FullGradient)
             {
                 // just draw it all these options use a full height bar
