@@ -38,7 +38,7 @@ namespace Valvidor.Controls
             LightGradient
         }
 
-        private Color m_text;
+        private Color m_text_color;
         private Color m_center_light;
         private Color m_center_dark;
         private Color m_outline;
@@ -61,7 +61,7 @@ namespace Valvidor.Controls
         public TextProgressBar()
         {
             BackColor = Color.White;
-            m_text = Color.Yellow;
+            m_text_color = Color.Yellow;
             m_center_light = Color.FromArgb(0, 192, 0);
             m_center_dark = Color.FromArgb(192, 255, 192);
             m_outline = Color.DarkGreen;
@@ -251,10 +251,10 @@ namespace Valvidor.Controls
         [Description("The color of the text")]
         public Color ColorText
         {
-            get { return m_text; }
+            get { return m_text_color; }
             set 
             { 
-                m_text = value;
+                m_text_color = value;
                 Invalidate();
             }
         }
@@ -481,7 +481,7 @@ namespace Valvidor.Controls
         private void DrawTextHorizontal(Graphics g, Rectangle outline)
         {
             // setup the brush
-            using (Brush b = new SolidBrush(m_text))
+            using (Brush b = new SolidBrush(m_text_color))
             {
                 // get the string to draw
                 string s = GetString();
@@ -622,7 +622,7 @@ namespace Valvidor.Controls
         private void DrawTextVertical(Graphics g, Rectangle outline)
         {
             // setup the brush
-            using (Brush b = new SolidBrush(m_text))
+            using (Brush b = new SolidBrush(m_text_color))
             {
                 // get the string to draw
                 string s = GetString();
