@@ -120,8 +120,7 @@ namespace Valvidor.Isofs
 				{
 				count = m_toplevel.RemoveFilesSized(size);
 				}
-			return count
-				;
+			return count;
 			}
 		public void AddExt(string ext)
 			{

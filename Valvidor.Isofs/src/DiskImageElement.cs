@@ -14,7 +14,7 @@ namespace Valvidor.Isofs
         public enum NameType
         {
             Local,      // files as local file system knows them
-            ISO9660,    // files as iso 660 standard calls them
+            ISO9660,    // files as iso 9660 standard calls them
             Joliet,     // files as joliet standard call them
             UDF         // files as udf calls them
         }
