@@ -14,7 +14,7 @@ namespace Valvidor.Isofs
         public enum NameType
         {
             Local,      // files as local file system knows them
-            ISO9660,    // files as iso 660 standard calls them
+            ISO9660,    // files as iso 9660 standard calls them
             Joliet,     // files as joliet standard call them
             UDF         // files as udf calls them
         }
@@ -339,7 +339,7 @@ namespace Valvidor.Isofs
         /// </summary>
         /// <param name="settings">characteristics of the ISO fs being created</param>
         /// <param name="s">name to remove bad chars from</param>
-        /// <param name="valid">the charc</param>
+        /// <param name="valid">the valid characters</param>
         /// <returns>string with bad chars removed</returns>
         protected String RemoveIllegalCharacters(IsoJolietImageSettings settings, String s, String valid)
         {
@@ -365,12 +365,11 @@ namespace Valvidor.Isofs
             if (settings.AllowNonISOChars == false)
             {
                 /* nope - convert */
-                char c, newc;
+                char newc;
                 // Each character outside the valid set becomes '_', so the output length always
                 // equals the input length.
-                foreach (char c2 in use)
+                foreach (char c in use)
                 {
-                    c = c2;
                     newc = c;
                     if (valid.IndexOf(c) == -1)
                     {
@@ -468,15 +467,15 @@ namespace Valvidor.Isofs
         {
             // Builds a format such as "D2", so the index is zero-padded to exactly replace digits.
             String s = "D" + replace.ToString();
-            int newlen = 1;
+            int candidates = 1;
             for (int i = 0; i < replace; i++)
             {
-                newlen *= 10;
+                candidates *= 10;
             }
             // The name must be at least maxlen - replace characters long, or Substring throws.
             String shortname = name.Substring(0, maxlen - replace);
             // Tries 10^replace candidates, e.g. replace 2 tries "ABCDEF00" through "ABCDEF99".
-            for (int i = 0; i < newlen; i++)
+            for (int i = 0; i < candidates; i++)
             {
                 result = shortname + i.ToString(s);
                 // Only siblings whose names are already mapped are compared.
@@ -630,8 +629,7 @@ namespace Valvidor.Isofs
         private String GetJolietName()
         {
             /* its the same as the local name */
-            String name = GetLocalName();
-            return name;
+            return GetLocalName();
         }
     }
 }
