@@ -64,7 +64,7 @@ namespace Valvidor.DvdMaster
         public ulong ExtractUInt8(byte[] data, ref int offset)
         {
             // Big-endian: the first byte becomes the top eight bits. Bytes 01 02 03 04 05 06 07 08
-            // give 0x0102030405060708. Eight bytes are consumed even though the name says 8.
+            // give 0x0102030405060708. The 8 in the name counts bytes, as in ExtractUInt4.
             ulong hword = 0U;
             // Each byte is cast to ulong before the shift, because a shift on a byte would promote
             // it to int, and an int shift by 32 or more wraps the count.

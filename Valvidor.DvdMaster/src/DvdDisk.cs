@@ -11,7 +11,7 @@ namespace Valvidor.DvdMaster
         #region class members
 
         /// <summary>
-        /// Created empty in the constructor and never filled or exposed by the code shown.
+        /// Created empty in the constructor; nothing fills or exposes it.
         /// </summary>
         private IList<DvdVideoTitleSet> m_video_title_sets;
 

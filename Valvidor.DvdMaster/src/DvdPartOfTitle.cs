@@ -26,7 +26,7 @@ namespace Valvidor.DvdMaster
         public DvdPartOfTitle(DvdProgramChain chain)
         {
             m_program_chain = chain;
-            // Starts out empty and is filled by nothing shown here.
+            // Starts out empty; nothing fills it.
             m_programs = new List<DvdProgram>();
         } // DvdPartOfTitle(chain)
 

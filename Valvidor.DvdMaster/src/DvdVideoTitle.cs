@@ -25,7 +25,7 @@ namespace Valvidor.DvdMaster
         public DvdVideoTitle(DvdDisk disk)
         {
             m_disk = disk;
-            // Starts out empty. Nothing shown here adds chains to it.
+            // Starts out empty. Nothing adds chains to it.
             m_chains = new List<DvdProgramChain>();
         } // DvdVideoTitle(disk)
 

@@ -65,8 +65,7 @@ namespace Valvidor.DvdMaster
             {
                 // Each unit pointer moves the shared offset by 8, so unit records must be parsed
                 // in order.
-                VMGM_PGCI_UT_Language_Unit unit = new VMGM_PGCI_UT_Language_Unit(data, ref offset);
-                m_language_units[index] = unit;
+                m_language_units[index] = new VMGM_PGCI_UT_Language_Unit(data, ref offset);
             } // for (int index = 0; index < m_number_of_language_units; index++)
         } // VMGM_PGCI_UT(data)
 

@@ -65,16 +65,16 @@ namespace Valvidor.DvdMaster
             {
                 // The unit start is an index into this same data array. The unit is read through
                 // its own offset, so the caller's shared offset stays at the next 8-byte pointer.
-                int unit = (int)m_language_unit_start;
-                m_number_of_menus = ExtractUInt2(data, ref unit);
-                unit += 2; // reserved[2]
-                m_address_of_last_byte = ExtractUInt4(data, ref unit);
+                int unitOffset = (int)m_language_unit_start;
+                m_number_of_menus = ExtractUInt2(data, ref unitOffset);
+                unitOffset += 2; // reserved[2]
+                m_address_of_last_byte = ExtractUInt4(data, ref unitOffset);
                 m_menus = new VMGM_PGCI_UT_Language_Unit_Menu[m_number_of_menus];
                 for (int index = 0; index < m_number_of_menus; index++)
                 {
                     // Each menu record is 8 bytes, so n menus move the offset by 8*n. A count that
                     // reaches past the array throws.
-                    m_menus[index] = new VMGM_PGCI_UT_Language_Unit_Menu(data, ref unit);
+                    m_menus[index] = new VMGM_PGCI_UT_Language_Unit_Menu(data, ref unitOffset);
                 } // for (int index = 0; index < m_number_of_menus; index++)
             } // if (m_language_unit_start + 8 <= data.GetLength(0))
         } // VMGM_PGCI_UT_Language_Unit()

@@ -63,8 +63,7 @@ namespace Valvidor.DvdMaster
             {
                 // Records are read one after another from the shared offset. For example, title 3
                 // starts at 8 + 2*12 = 32.
-                VMG_PTT_SRPT_Title_Desc desc = new VMG_PTT_SRPT_Title_Desc(data, ref offset);
-                m_title_descs[index] = desc;
+                m_title_descs[index] = new VMG_PTT_SRPT_Title_Desc(data, ref offset);
             } // for (int index = 0; index < m_number_of_titles; index++)
         } // VMG_PTT_SRPT(data)
 
