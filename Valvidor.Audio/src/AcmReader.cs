@@ -171,11 +171,7 @@ namespace Valvidor.Audio
             {
                 m_progress = p;
 
-                ProgressChangedEventArgs args = new ProgressChangedEventArgs(
-                                                      m_progress,
-                                                      null);
-
-                ScanProgressChanged(this, args);
+                ScanProgressChanged(this, new ProgressChangedEventArgs(m_progress, null));
             }
         }
     }

@@ -117,7 +117,7 @@ namespace Valvidor.Audio
 
             while (len-- > 0)
             {
-                str += (char)(int)data[offset++];
+                str += (char)data[offset++];
             }
 
             return str;
@@ -209,9 +209,7 @@ namespace Valvidor.Audio
             } while (!found);
 
             // fill in the format fields
-            Int32 cnt = 0;
-
-            m_format = (WaveFormat)Extract2(hdr, cnt);
+            m_format = (WaveFormat)Extract2(hdr, 0);
 
             if (!m_acm_manager.SupportsType(m_format))
             {
@@ -312,13 +310,13 @@ namespace Valvidor.Audio
 
         public override bool PatchHeader(System.Collections.Generic.IDictionary<string, object> props, FileStream strm, int totaldata)
         {
-            uint chunck_size = (uint)(36 + totaldata);
+            uint chunk_size = (uint)(36 + totaldata);
             unsafe
             {
-                System.IntPtr wfx = (System.IntPtr)m_format.WaveFormatExPtr;
+                System.IntPtr wfx = m_format.WaveFormatExPtr;
                 WAVEFORMATEX* p_wfx = (WAVEFORMATEX*)wfx.ToPointer();
                 strm.Seek(0, SeekOrigin.Begin);
-                WriteBlockHeader(strm, "RIFF", (uint)chunck_size);
+                WriteBlockHeader(strm, "RIFF", chunk_size);
                 WriteString(strm, "WAVE");
                 WriteBlockHeader(strm, "fmt ", 16);
                 Write16(strm, (ushort)m_format.Tag);
@@ -336,7 +334,7 @@ namespace Valvidor.Audio
         {
             unsafe
             {
-                System.IntPtr wfx = (System.IntPtr)m_format.WaveFormatExPtr;
+                System.IntPtr wfx = m_format.WaveFormatExPtr;
                 WAVEFORMATEX* p_wfx = (WAVEFORMATEX*)wfx.ToPointer();
                 WriteBlockHeader(strm, "RIFF", 0);
                 WriteString(strm, "WAVE");

@@ -62,8 +62,6 @@ namespace Valvidor.Audio
                 instrm.Read(frame, 0, 4);
             }
 
-            Valvidor.Audio.Acm.AcmFormatDesc fmtdesc = new Valvidor.Audio.Acm.AcmFormatDesc(WaveFormat.MPEGLAYER3, 2);
-
             // create a format blob
             CreateFormat(frame);
 
