@@ -88,12 +88,12 @@ namespace Valvidor.Audio.Acm
 
         public bool IsCodec
             {
-            get { return (m_support_flags & 0x00000001) != 0; }
+            get { return (m_support_flags & AcmInterface.ACMDRIVERDETAILS_SUPPORTF_CODEC) != 0; }
             }
 
         public bool IsConverter
             {
-            get { return (m_support_flags & 0x00000002) != 0; }
+            get { return (m_support_flags & AcmInterface.ACMDRIVERDETAILS_SUPPORTF_CONVERTER) != 0; }
             }
 
         public bool IsDisabled
@@ -297,7 +297,7 @@ namespace Valvidor.Audio.Acm
             
             // Asks the driver for the largest format structure it uses, so every buffer below is
             // big enough for any format.
-            res = AcmInterface.acmMetrics(handle, 50, &metric);
+            res = AcmInterface.acmMetrics(handle, AcmInterface.ACM_METRIC_MAX_SIZE_FORMAT, &metric);
 
             if (res != (uint)AcmInterface.MMRESULT.SUCCESS)
                 {
@@ -309,8 +309,8 @@ namespace Valvidor.Audio.Acm
                 {
                 for (uint i = 0; i < af.FormatCount; i++)
                     {
-                    AcmFormatDetails aet;
-                    string n;
+                    AcmFormatDetails details;
+                    string name;
 
                     if (m_x64)
                         {
@@ -329,9 +329,9 @@ namespace Valvidor.Audio.Acm
                         res = AcmInterface.acmFormatDetails(handle, (AcmInterface.ACMFORMATDETAILS32*)&deets, 0);
                         unsafe
                         {
-                        n = Marshal.PtrToStringAnsi(new IntPtr(deets.szFormat));
+                        name = Marshal.PtrToStringAnsi(new IntPtr(deets.szFormat));
                         }
-                        aet = new AcmFormatDetails(n, (AcmInterface.WaveFormat)deets.dwFormatTag, new IntPtr(deets.pwfx));
+                        details = new AcmFormatDetails(name, (AcmInterface.WaveFormat)deets.dwFormatTag, new IntPtr(deets.pwfx));
                         }
                     else
                         {
@@ -348,27 +348,27 @@ namespace Valvidor.Audio.Acm
                         res = AcmInterface.acmFormatDetails(handle, &deets, 0);
                         unsafe
                         {
-                        n = Marshal.PtrToStringAnsi(new IntPtr(deets.szFormat));
-                        aet = new AcmFormatDetails(n, (AcmInterface.WaveFormat)deets.dwFormatTag, new IntPtr(deets.pwfx));
+                        name = Marshal.PtrToStringAnsi(new IntPtr(deets.szFormat));
+                        details = new AcmFormatDetails(name, (AcmInterface.WaveFormat)deets.dwFormatTag, new IntPtr(deets.pwfx));
                         }
                         }
 
                     // A format the driver cannot describe is not stored.
                     if (res != (uint)AcmInterface.MMRESULT.SUCCESS)
                         {
-                        Marshal.FreeHGlobal(aet.WaveFormatExPtr);
+                        Marshal.FreeHGlobal(details.WaveFormatExPtr);
                         continue;
                         }
 
                     // Logged at level 3 under the audio category.
                     string ms = "AcmDriver " + this.ShortName +
                                     " FormatTag " + af.Tag.ToString();
-                    ms += " - added format " + aet.Name;
+                    ms += " - added format " + details.Name;
                     m_logger.LogMessage(new UserMessage(UserMessage.Category.CAT_AUDIO, 3, ms));
 
                     // The array grows by one for each format the driver described.
                     Array.Resize(ref m_format_details, m_format_details.GetLength(0) + 1);
-                    m_format_details[m_format_details.GetLength(0) - 1] = aet;
+                    m_format_details[m_format_details.GetLength(0) - 1] = details;
                     }
                 }
 
@@ -387,12 +387,7 @@ namespace Valvidor.Audio.Acm
                 {
                 if (det.Tag == desc.Format)
                     {
-                    unsafe
-                        {
-                        AcmInterface.WAVEFORMATEX *p = (AcmInterface.WAVEFORMATEX*)det.WaveFormatExPtr.ToPointer();
-                        }
-                    byte[] buff = ConvertToBytes(det.WaveFormatExPtr);
-                    return buff;
+                    return ConvertToBytes(det.WaveFormatExPtr);
                     }
                 }
 
