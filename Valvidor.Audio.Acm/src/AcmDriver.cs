@@ -207,11 +207,8 @@ namespace Valvidor.Audio.Acm
                     return false;
                     }
 
-                unsafe
-                {
                 m_driver_type = new AcmFourCC(adet.fccType[0], adet.fccType[1], adet.fccType[2], adet.fccType[3]);
                 m_driver_subtype = new AcmFourCC(adet.fccComp[0], adet.fccComp[1], adet.fccComp[2], adet.fccComp[3]);
-                }
 
                 m_manufacturer_id = adet.wMid;
                 m_product_id = adet.wPid;
@@ -219,14 +216,11 @@ namespace Valvidor.Audio.Acm
                 m_support_flags = adet.fdwSupport;
                 m_format_tags = adet.cFormatTags;
                 m_filter_tags = adet.cFilterTags;
-                unsafe
-                {
                 m_short_name = Marshal.PtrToStringAnsi(new IntPtr(adet.szShortName));
                 m_long_name = Marshal.PtrToStringAnsi(new IntPtr(adet.szLongName));
                 m_copyright = Marshal.PtrToStringAnsi(new IntPtr(adet.szCopyright));
                 m_license = Marshal.PtrToStringAnsi(new IntPtr(adet.szLicensing));
                 m_features = Marshal.PtrToStringAnsi(new IntPtr(adet.szFeatures));
-                }
                 }
             else
                 {
@@ -240,11 +234,8 @@ namespace Valvidor.Audio.Acm
                     return false;
                     }
 
-                unsafe
-                {
                 m_driver_type = new AcmFourCC(adet.fccType[0], adet.fccType[1], adet.fccType[2], adet.fccType[3]);
                 m_driver_subtype = new AcmFourCC(adet.fccComp[0], adet.fccComp[1], adet.fccComp[2], adet.fccComp[3]);
-                }
 
                 m_manufacturer_id = adet.wMid;
                 m_product_id = adet.wPid;
@@ -252,14 +243,11 @@ namespace Valvidor.Audio.Acm
                 m_support_flags = adet.fdwSupport;
                 m_format_tags = adet.cFormatTags;
                 m_filter_tags = adet.cFilterTags;
-                unsafe
-                {
                 m_short_name = Marshal.PtrToStringAnsi(new IntPtr(adet.szShortName));
                 m_long_name = Marshal.PtrToStringAnsi(new IntPtr(adet.szLongName));
                 m_copyright = Marshal.PtrToStringAnsi(new IntPtr(adet.szCopyright));
                 m_license = Marshal.PtrToStringAnsi(new IntPtr(adet.szLicensing));
                 m_features = Marshal.PtrToStringAnsi(new IntPtr(adet.szFeatures));
-                }
                 }
 
             UInt32 flags;
@@ -318,19 +306,13 @@ namespace Valvidor.Audio.Acm
                         deets.cbStruct = (uint)Marshal.SizeOf(deets);
                         deets.dwFormatTag = (ushort)af.Tag;
                         deets.dwFormatIndex = i;
-                        unsafe
-                        {
                         // One unmanaged buffer per format. Its pointer is kept in the details
                         // object; it is freed below only when the driver cannot describe it.
                         deets.pwfx = (AcmInterface.WAVEFORMATEX*)Marshal.AllocHGlobal((Int32)metric);
-                        }
                         deets.cbwfx = metric;
 
                         res = AcmInterface.acmFormatDetails(handle, (AcmInterface.ACMFORMATDETAILS32*)&deets, 0);
-                        unsafe
-                        {
                         name = Marshal.PtrToStringAnsi(new IntPtr(deets.szFormat));
-                        }
                         details = new AcmFormatDetails(name, (AcmInterface.WaveFormat)deets.dwFormatTag, new IntPtr(deets.pwfx));
                         }
                     else
@@ -339,18 +321,12 @@ namespace Valvidor.Audio.Acm
                         deets.cbStruct = (uint)Marshal.SizeOf(deets);
                         deets.dwFormatTag = (ushort)af.Tag;
                         deets.dwFormatIndex = i;
-                        unsafe
-                        {
                         deets.pwfx = (AcmInterface.WAVEFORMATEX*)Marshal.AllocHGlobal((Int32)metric);
-                        }
                         deets.cbwfx = metric;
 
                         res = AcmInterface.acmFormatDetails(handle, &deets, 0);
-                        unsafe
-                        {
                         name = Marshal.PtrToStringAnsi(new IntPtr(deets.szFormat));
                         details = new AcmFormatDetails(name, (AcmInterface.WaveFormat)deets.dwFormatTag, new IntPtr(deets.pwfx));
-                        }
                         }
 
                     // A format the driver cannot describe is not stored.
