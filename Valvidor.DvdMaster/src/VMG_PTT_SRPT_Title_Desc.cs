@@ -37,7 +37,7 @@ namespace Valvidor.DvdMaster
         private ushort m_parental_management_mask;
         private byte m_video_title_set;
         private byte m_title_number;
-        private uint m_video_title_set_sector_adress;
+        private uint m_video_title_set_sector_address;
 
         #endregion
 
@@ -59,7 +59,7 @@ namespace Valvidor.DvdMaster
             m_video_title_set = data[offset++];
             m_title_number = data[offset++];
             // This is the last field, so the offset ends 12 bytes past where it started.
-            m_video_title_set_sector_adress = ExtractUInt4(data, ref offset);
+            m_video_title_set_sector_address = ExtractUInt4(data, ref offset);
         } // VMG_PTT_SRPT_Title_Desc(data,offset)
 
         #endregion
@@ -151,7 +151,7 @@ namespace Valvidor.DvdMaster
         {
             get
             {
-                return m_video_title_set_sector_adress;
+                return m_video_title_set_sector_address;
             } // get
         } // VideoTitleSectorAddress
 
