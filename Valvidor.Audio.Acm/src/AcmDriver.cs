@@ -88,12 +88,12 @@ namespace Valvidor.Audio.Acm
 
         public bool IsCodec
             {
-            get { return (m_support_flags & 0x00000001) != 0; }
+            get { return (m_support_flags & AcmInterface.ACMDRIVERDETAILS_SUPPORTF_CODEC) != 0; }
             }
 
         public bool IsConverter
             {
-            get { return (m_support_flags & 0x00000002) != 0; }
+            get { return (m_support_flags & AcmInterface.ACMDRIVERDETAILS_SUPPORTF_CONVERTER) != 0; }
             }
 
         public bool IsDisabled
@@ -207,11 +207,8 @@ namespace Valvidor.Audio.Acm
                     return false;
                     }
 
-                unsafe
-                {
                 m_driver_type = new AcmFourCC(adet.fccType[0], adet.fccType[1], adet.fccType[2], adet.fccType[3]);
                 m_driver_subtype = new AcmFourCC(adet.fccComp[0], adet.fccComp[1], adet.fccComp[2], adet.fccComp[3]);
-                }
 
                 m_manufacturer_id = adet.wMid;
                 m_product_id = adet.wPid;
@@ -219,14 +216,11 @@ namespace Valvidor.Audio.Acm
                 m_support_flags = adet.fdwSupport;
                 m_format_tags = adet.cFormatTags;
                 m_filter_tags = adet.cFilterTags;
-                unsafe
-                {
                 m_short_name = Marshal.PtrToStringAnsi(new IntPtr(adet.szShortName));
                 m_long_name = Marshal.PtrToStringAnsi(new IntPtr(adet.szLongName));
                 m_copyright = Marshal.PtrToStringAnsi(new IntPtr(adet.szCopyright));
                 m_license = Marshal.PtrToStringAnsi(new IntPtr(adet.szLicensing));
                 m_features = Marshal.PtrToStringAnsi(new IntPtr(adet.szFeatures));
-                }
                 }
             else
                 {
@@ -240,11 +234,8 @@ namespace Valvidor.Audio.Acm
                     return false;
                     }
 
-                unsafe
-                {
                 m_driver_type = new AcmFourCC(adet.fccType[0], adet.fccType[1], adet.fccType[2], adet.fccType[3]);
                 m_driver_subtype = new AcmFourCC(adet.fccComp[0], adet.fccComp[1], adet.fccComp[2], adet.fccComp[3]);
-                }
 
                 m_manufacturer_id = adet.wMid;
                 m_product_id = adet.wPid;
@@ -252,14 +243,11 @@ namespace Valvidor.Audio.Acm
                 m_support_flags = adet.fdwSupport;
                 m_format_tags = adet.cFormatTags;
                 m_filter_tags = adet.cFilterTags;
-                unsafe
-                {
                 m_short_name = Marshal.PtrToStringAnsi(new IntPtr(adet.szShortName));
                 m_long_name = Marshal.PtrToStringAnsi(new IntPtr(adet.szLongName));
                 m_copyright = Marshal.PtrToStringAnsi(new IntPtr(adet.szCopyright));
                 m_license = Marshal.PtrToStringAnsi(new IntPtr(adet.szLicensing));
                 m_features = Marshal.PtrToStringAnsi(new IntPtr(adet.szFeatures));
-                }
                 }
 
             UInt32 flags;
@@ -297,7 +285,7 @@ namespace Valvidor.Audio.Acm
             
             // Asks the driver for the largest format structure it uses, so every buffer below is
             // big enough for any format.
-            res = AcmInterface.acmMetrics(handle, 50, &metric);
+            res = AcmInterface.acmMetrics(handle, AcmInterface.ACM_METRIC_MAX_SIZE_FORMAT, &metric);
 
             if (res != (uint)AcmInterface.MMRESULT.SUCCESS)
                 {
@@ -309,8 +297,8 @@ namespace Valvidor.Audio.Acm
                 {
                 for (uint i = 0; i < af.FormatCount; i++)
                     {
-                    AcmFormatDetails aet;
-                    string n;
+                    AcmFormatDetails details;
+                    string name;
 
                     if (m_x64)
                         {
@@ -318,20 +306,14 @@ namespace Valvidor.Audio.Acm
                         deets.cbStruct = (uint)Marshal.SizeOf(deets);
                         deets.dwFormatTag = (ushort)af.Tag;
                         deets.dwFormatIndex = i;
-                        unsafe
-                        {
                         // One unmanaged buffer per format. Its pointer is kept in the details
                         // object; it is freed below only when the driver cannot describe it.
                         deets.pwfx = (AcmInterface.WAVEFORMATEX*)Marshal.AllocHGlobal((Int32)metric);
-                        }
                         deets.cbwfx = metric;
 
                         res = AcmInterface.acmFormatDetails(handle, (AcmInterface.ACMFORMATDETAILS32*)&deets, 0);
-                        unsafe
-                        {
-                        n = Marshal.PtrToStringAnsi(new IntPtr(deets.szFormat));
-                        }
-                        aet = new AcmFormatDetails(n, (AcmInterface.WaveFormat)deets.dwFormatTag, new IntPtr(deets.pwfx));
+                        name = Marshal.PtrToStringAnsi(new IntPtr(deets.szFormat));
+                        details = new AcmFormatDetails(name, (AcmInterface.WaveFormat)deets.dwFormatTag, new IntPtr(deets.pwfx));
                         }
                     else
                         {
@@ -339,36 +321,30 @@ namespace Valvidor.Audio.Acm
                         deets.cbStruct = (uint)Marshal.SizeOf(deets);
                         deets.dwFormatTag = (ushort)af.Tag;
                         deets.dwFormatIndex = i;
-                        unsafe
-                        {
                         deets.pwfx = (AcmInterface.WAVEFORMATEX*)Marshal.AllocHGlobal((Int32)metric);
-                        }
                         deets.cbwfx = metric;
 
                         res = AcmInterface.acmFormatDetails(handle, &deets, 0);
-                        unsafe
-                        {
-                        n = Marshal.PtrToStringAnsi(new IntPtr(deets.szFormat));
-                        aet = new AcmFormatDetails(n, (AcmInterface.WaveFormat)deets.dwFormatTag, new IntPtr(deets.pwfx));
-                        }
+                        name = Marshal.PtrToStringAnsi(new IntPtr(deets.szFormat));
+                        details = new AcmFormatDetails(name, (AcmInterface.WaveFormat)deets.dwFormatTag, new IntPtr(deets.pwfx));
                         }
 
                     // A format the driver cannot describe is not stored.
                     if (res != (uint)AcmInterface.MMRESULT.SUCCESS)
                         {
-                        Marshal.FreeHGlobal(aet.WaveFormatExPtr);
+                        Marshal.FreeHGlobal(details.WaveFormatExPtr);
                         continue;
                         }
 
                     // Logged at level 3 under the audio category.
                     string ms = "AcmDriver " + this.ShortName +
                                     " FormatTag " + af.Tag.ToString();
-                    ms += " - added format " + aet.Name;
+                    ms += " - added format " + details.Name;
                     m_logger.LogMessage(new UserMessage(UserMessage.Category.CAT_AUDIO, 3, ms));
 
                     // The array grows by one for each format the driver described.
                     Array.Resize(ref m_format_details, m_format_details.GetLength(0) + 1);
-                    m_format_details[m_format_details.GetLength(0) - 1] = aet;
+                    m_format_details[m_format_details.GetLength(0) - 1] = details;
                     }
                 }
 
@@ -387,12 +363,7 @@ namespace Valvidor.Audio.Acm
                 {
                 if (det.Tag == desc.Format)
                     {
-                    unsafe
-                        {
-                        AcmInterface.WAVEFORMATEX *p = (AcmInterface.WAVEFORMATEX*)det.WaveFormatExPtr.ToPointer();
-                        }
-                    byte[] buff = ConvertToBytes(det.WaveFormatExPtr);
-                    return buff;
+                    return ConvertToBytes(det.WaveFormatExPtr);
                     }
                 }
 
