@@ -93,26 +93,25 @@ namespace Valvidor.Burner.DVDminus
         public override DiskBurnOptions GetDefaultBurnOptions()
         {
             SpeedInfo sp = this.GetDefaultSpeed(SpeedInfo.SpeedMediaType.DVD);
-            bool emptymedia = false;
+            bool erasefirst = false;
 
             DiskInformation di;
             if (m_drive.Device.ReadDiskInformation(out di) == Device.CommandStatus.OK)
             {
                 // The last constructor argument is set to true when the disc is not blank.
                 if (di.DiskStatus != DiskInformation.DiskStatusType.Blank)
-                    emptymedia = true;
+                    erasefirst = true;
             }
 
             return new DVDMinusRWDiskBurnOptions(sp,
                     DVDMinusRWDiskBurnOptions.BurnType.RestrictedOverwrite,
-                    false, emptymedia);
+                    false, erasefirst);
         }
 
         public override DiskBurnOptions GetBurnOptions(DiskBurnOptions options)
         {
             DVDMinusRWBurnOptionsForm dlg = new DVDMinusRWBurnOptionsForm(m_drive, (DVDMinusRWDiskBurnOptions)options);
-            DialogResult u = dlg.ShowDialog();
-            if (u != DialogResult.OK)
+            if (dlg.ShowDialog() != DialogResult.OK)
             {
                 // A cancelled dialog returns null, unlike the BD-R version, which hands back the
                 // options it was given.
@@ -125,11 +124,10 @@ namespace Valvidor.Burner.DVDminus
         {
             if (MyLogger != null)
             {
-                string erasetype = et.ToString();
                 MyLogger.LogMessage(new UserMessage(
                         UserMessage.Category.Debug,
                         UserMessage.MessageCode.None,
-                            "calling Valvidor.Burner.Drive.Erase(" + erasetype + ")"));
+                            "calling Valvidor.Burner.Drive.Erase(" + et.ToString() + ")"));
             }
             // The drive must be ready before any disc query, or the commands after it fail with
             // not-ready sense data.
@@ -212,7 +210,7 @@ namespace Valvidor.Burner.DVDminus
         {
             bytes = 0;
             DiskOperationError er;
-            DVDMinusRWDiskBurnOptions serialopts  = (DVDMinusRWDiskBurnOptions)opts;
+            DVDMinusRWDiskBurnOptions rwopts  = (DVDMinusRWDiskBurnOptions)opts;
 
             if (d.ContainsAudio)
                 return new BurnerError("cannot write audio tracks to a DVD-R/DVD-RW media, DVD-R/DVD-RW only supports data tracks");
@@ -220,7 +218,7 @@ namespace Valvidor.Burner.DVDminus
             if (d.TrackCount > 1)
                 return new BurnerError("cannot write multi-track content to a DVD-R/DVD-RW media");
 
-            if (serialopts.EraseFirst)
+            if (rwopts.EraseFirst)
             {
                 // A minimal blank is used here, which is enough to make the disc blank for the
                 // quick format that restricted-overwrite needs.
@@ -229,10 +227,10 @@ namespace Valvidor.Burner.DVDminus
                     return er;
             }
 
-            if (serialopts.Type == DVDMinusRWDiskBurnOptions.BurnType.RestrictedOverwrite)
-                er = BurnDiskRestrictedOverwrite(serialopts, d, out bytes);
+            if (rwopts.Type == DVDMinusRWDiskBurnOptions.BurnType.RestrictedOverwrite)
+                er = BurnDiskRestrictedOverwrite(rwopts, d, out bytes);
             else
-                er = BurnDiskSequential(serialopts, d, out bytes);
+                er = BurnDiskSequential(rwopts, d, out bytes);
 
             return er;
         }
@@ -574,9 +572,8 @@ namespace Valvidor.Burner.DVDminus
             Device.CommandStatus cs;
             if (MyDevice.GetLogger() != null)
             {
-                string logmsg = "doing DVD-RW quick format, " + size.ToString() + " sectors";
                 MyLogger.LogMessage(new UserMessage(UserMessage.Category.Debug,
-                                                    UserMessage.MessageCode.None, logmsg));
+                                                    UserMessage.MessageCode.None, "doing DVD-RW quick format, " + size.ToString() + " sectors"));
             }
 
             m_drive.CurrentOperation = new ProgressText("Performing Quick Format", "Formatting");
@@ -607,9 +604,8 @@ namespace Valvidor.Burner.DVDminus
             Device.CommandStatus cs;
             if (MyDevice.GetLogger() != null)
             {
-                string logmsg = "doing DVD-RW quick add session, " + size.ToString() + " sectors";
                 MyLogger.LogMessage(new UserMessage(UserMessage.Category.Debug,
-                                                    UserMessage.MessageCode.None, logmsg));
+                                                    UserMessage.MessageCode.None, "doing DVD-RW quick add session, " + size.ToString() + " sectors"));
             }
 
             m_drive.CurrentOperation = new ProgressText("Performing Quick Add Session", "Formatting");
