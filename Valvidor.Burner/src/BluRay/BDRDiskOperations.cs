@@ -91,11 +91,11 @@ namespace Valvidor.Burner.BluRay
             bool useSpares = true;
             long blocks = 0;
 
-            long l0max, l1max, lrusable;
+            long l0max, l1max, usable;
             // The usable logical size is taken only when the query succeeds; otherwise blocks
             // stays 0.
-            if (m_drive.GetBDRLogicalDiskSizes(out l0max, out l1max, out lrusable) == null)
-                blocks = lrusable;
+            if (m_drive.GetBDRLogicalDiskSizes(out l0max, out l1max, out usable) == null)
+                blocks = usable;
 
             return new BDRDiskBurnOptions(sp, type, multi, useSpares, blocks);
         }
@@ -104,8 +104,7 @@ namespace Valvidor.Burner.BluRay
         {
             using (BDRBurnOptionsForm dlg = new BDRBurnOptionsForm(m_drive, (BDRDiskBurnOptions)options))
             {
-                DialogResult u = dlg.ShowDialog();
-                if (u != DialogResult.OK)
+                if (dlg.ShowDialog() != DialogResult.OK)
                 {
                     // A cancelled dialog keeps the options that were passed in, so the caller always
                     // receives a non-null result.
