@@ -533,7 +533,7 @@ namespace Valvidor.Burner.CD
 
 
 
-            byte session_number;
+            byte first_track;
 
             long last_session_start_address;
 
@@ -560,7 +560,7 @@ namespace Valvidor.Burner.CD
 
                 d.StartSector = tk.TrackStartAddress - 150;
 
-                session_number = (byte) di.FirstTrackInLastSession;
+                first_track = (byte) di.FirstTrackInLastSession;
 
                 last_session_start_address = Int64.MaxValue;
 
@@ -572,7 +572,7 @@ namespace Valvidor.Burner.CD
 
                 d.StartSector = -150;
 
-                session_number = 1;
+                first_track = 1;
 
                 last_session_start_address = di.LastSessionLeadInStartAddress.LogicalBlockAddress;
 
@@ -660,7 +660,7 @@ namespace Valvidor.Burner.CD
 
             DataGenerator dgen = new DataGenerator(MyLogger, 64, MyDevice.MaximumTransferLength);
 
-            byte[] cue_sheet = d.CreateCueSheet(session_number, ref dgen, last_session_start_address);
+            byte[] cue_sheet = d.CreateCueSheet(first_track, ref dgen, last_session_start_address);
 
 
 
@@ -785,9 +785,7 @@ namespace Valvidor.Burner.CD
 
                     return 333000;
 
-                LogicalBlockAddress lba = di.LastPossibleLeadoutStartAddress;
-
-                return lba.SectorCount;
+                return di.LastPossibleLeadoutStartAddress.SectorCount;
 
             }
 
