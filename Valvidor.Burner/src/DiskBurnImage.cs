@@ -491,8 +491,7 @@ namespace Valvidor.Burner
 		{
 			if (m_logger != null)
 			{
-				string str = "Adding track '" + t.Name + "' to disk image";
-				m_logger.LogMessage(new UserMessage(UserMessage.Category.Source, 0x01, str));
+				m_logger.LogMessage(new UserMessage(UserMessage.Category.Source, 0x01, "Adding track '" + t.Name + "' to disk image"));
 			}
 
 			m_tracks.Add(t);
@@ -510,8 +509,7 @@ namespace Valvidor.Burner
 		{
 			if (m_logger != null)
 			{
-				string str = "Removing track '" + t.Name + "' to disk image";
-				m_logger.LogMessage(new UserMessage(UserMessage.Category.Source, 0x01, str));
+				m_logger.LogMessage(new UserMessage(UserMessage.Category.Source, 0x01, "Removing track '" + t.Name + "' to disk image"));
 			}
 
 			m_tracks.Remove(t);
@@ -584,8 +582,7 @@ namespace Valvidor.Burner
 			// Add the lead-in track
 			if (IsDiskPureAudio)
 			{
-				// Shifting 0x10 right by 4 gives 0x01, the start-time ADR with no control bits.
-				b1 = (byte)((byte)TrackControl.PreEmphasis >> 4);
+				b1 = (byte)TrackAdr.StartTime;
 
 				if (HasCDText)
 				{
@@ -593,13 +590,13 @@ namespace Valvidor.Burner
 				}
 				else
 				{
-					b2 = (byte)(TrackAdr.StartTime);
+					b2 = (byte)TrackDataForm.AudioDrive;
 				}
 			}
 			else if (IsDiskPureData)
 			{
-				b1 = 0x41;
-				b2 = 0x14;
+				b1 = (byte)((byte)TrackAdr.StartTime | (byte)TrackControl.DataTrack);
+				b2 = (byte)TrackDataForm.DataDrive;
 
 			}
 			else
@@ -623,9 +620,9 @@ namespace Valvidor.Burner
 			if (HasMCN)
 			{
 				// Catalog code, really just media and time.
-				AddTrack(ref sheet, index++, 0x02, m_mcn[0], m_mcn[1], m_mcn[2], m_mcn[3], m_mcn[4],
+				AddTrack(ref sheet, index++, (byte)TrackAdr.CatalogCode, m_mcn[0], m_mcn[1], m_mcn[2], m_mcn[3], m_mcn[4],
 						 m_mcn[5], m_mcn[6]);
-				AddTrack(ref sheet, index++, 0x02, m_mcn[7], m_mcn[8], m_mcn[9], m_mcn[10], m_mcn[11],
+				AddTrack(ref sheet, index++, (byte)TrackAdr.CatalogCode, m_mcn[7], m_mcn[8], m_mcn[9], m_mcn[10], m_mcn[11],
 						 m_mcn[12], 0x00);
 			}
 
@@ -653,13 +650,13 @@ namespace Valvidor.Burner
 					}
 
 					b2 = (byte)TrackDataForm.AudioHost;
-					df = 0x00;
+					df = (byte)TrackDataForm.AudioHost;
 				}
 				else
 				{
 					control = (byte)((byte)TrackAdr.StartTime | (byte)TrackControl.DataTrack);
 					b2 = (byte)TrackDataForm.DataHost;
-					df = 0x10;
+					df = (byte)TrackDataForm.DataHost;
 				}
 
 				b3 = 0;
@@ -704,13 +701,13 @@ namespace Valvidor.Burner
 
 			if (IsDiskPureAudio)
 			{
-				b1 = 1;
-				b2 = 1;
+				b1 = (byte)TrackAdr.StartTime;
+				b2 = (byte)TrackDataForm.AudioDrive;
 			}
 			else
 			{
-				b1 = 0x41;
-				b2 = 0x14;
+				b1 = (byte)((byte)TrackAdr.StartTime | (byte)TrackControl.DataTrack);
+				b2 = (byte)TrackDataForm.DataDrive;
 			}
 
 			AddTrack(ref sheet, index++, b1, LeadOutTrackNumber, 0x01, b2, 0, new MinuteSecondFrame(sector + 150));
