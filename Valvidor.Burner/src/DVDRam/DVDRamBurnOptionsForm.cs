@@ -52,7 +52,7 @@ namespace Valvidor.Burner.DVDRam
 
             {
 
-                (DiscInfo).Text = "Error reading disk information";
+                DiscInfo.Text = "Error reading disk information";
 
                 SpeedComboBox.Enabled = false;
 
@@ -60,7 +60,7 @@ namespace Valvidor.Burner.DVDRam
 
             else
 
-                (DiscInfo).Text = "This disk will be written from the beginning, overwriting any existing information.";
+                DiscInfo.Text = "This disk will be written from the beginning, overwriting any existing information.";
 
         }
 

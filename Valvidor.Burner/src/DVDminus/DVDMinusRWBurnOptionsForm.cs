@@ -58,7 +58,7 @@ namespace Valvidor.Burner.DVDminus
 
             {
 
-                (DiscInfo).Text = "Error reading disk";
+                DiscInfo.Text = "Error reading disk";
 
                 SpeedComboBox.Enabled = false;
 
@@ -77,7 +77,7 @@ namespace Valvidor.Burner.DVDminus
 
                     EraseDisk.Enabled = false;
 
-                    (DiscInfo).Text = "This is blank DVD-RW disk.  It can be burned.";
+                    DiscInfo.Text = "This is blank DVD-RW disk.  It can be burned.";
 
                 }
 
@@ -85,7 +85,7 @@ namespace Valvidor.Burner.DVDminus
 
                 {
 
-                    (DiscInfo).Text = "This is an incomplete disk.  It must be erased to be burned again.";
+                    DiscInfo.Text = "This is an incomplete disk.  It must be erased to be burned again.";
 
                     EraseDisk.Checked = true;
 
@@ -103,7 +103,7 @@ namespace Valvidor.Burner.DVDminus
 
                     EraseDisk.Enabled = false;
 
-                    (DiscInfo).Text = "This is a finalized DVD-RW disk.  It must be erased to be burned again.";
+                    DiscInfo.Text = "This is a finalized DVD-RW disk.  It must be erased to be burned again.";
 
                 }
 
