@@ -154,8 +154,7 @@ namespace Valvidor.Burner
 
         private DiskOperationError NoOperations()
         {
-            string media = (m_profile == SupportedProfiles.NoMedia) ? "there is no disk in the drive" : "the media in the drive (" + MediaName + ") cannot be written";
-            return new BurnerError(media);
+            return new BurnerError((m_profile == SupportedProfiles.NoMedia) ? "there is no disk in the drive" : "the media in the drive (" + MediaName + ") cannot be written");
         }
 
         /// <summary>
