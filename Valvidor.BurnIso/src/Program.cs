@@ -704,7 +704,7 @@ namespace Valvidor.BurnIso
         (m_drive.CurrentProfile == Drive.SupportedProfiles.DVDDualLayerReWritable) ||
         (m_drive.CurrentProfile == Drive.SupportedProfiles.DVDReWritable))
       {
-        if ((m_device.ReadDiskInformation(out info) == Device.CommandStatus.Success) && (info.DiskStatus != DiskInformation.DiskStatusType.EmptyDisk))
+        if ((m_device.ReadDiskInformation(out info) == Device.CommandStatus.Success) && (info.DiskStatus != DiskInformation.DiskStatusType.Empty))
         {
           DialogResult result = MessageBox.Show("The disk in the drive is not erased.  Do you wish to erase the disk?", "Erase", MessageBoxButtons.YesNo, MessageBoxIcon.Question);
 

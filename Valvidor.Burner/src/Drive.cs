@@ -36,7 +36,6 @@ namespace Valvidor.Burner
             DVDRam = 0x0012,
             /// <summary>DVD-RW in restricted overwrite, a fully formatted disk.</summary>
             DVDReWritable = 0x0013,
-            FullDvd = DVDReWritable,
             DvdMinus_RW_sequential = 0x0014,
             DVDDualLayerReWritable = 0x0017,
             DVDPlusReWritable = 0x001a,
@@ -49,10 +48,7 @@ namespace Valvidor.Burner
         public enum EraseType
         {
             Quick,
-            Minimal = Quick,
-            Full,
-            Complete = Full,
-            FullErase = Full
+            Full
         }
 
         /// <summary>

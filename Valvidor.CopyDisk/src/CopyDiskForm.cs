@@ -780,7 +780,7 @@ namespace Valvidor.CopyDisk
 		{
 			DiskInformation info = new DiskInformation();
 
-			if (drv.CurrentProfile == Drive.SupportedProfiles.FullDvd ||
+			if (drv.CurrentProfile == Drive.SupportedProfiles.DVDReWritable ||
 				drv.CurrentProfile == Drive.SupportedProfiles.DvdMinus_RW_sequential)
 			{
 				return null;
@@ -788,7 +788,7 @@ namespace Valvidor.CopyDisk
 
 			Device.CommandStatus status = drv.Device.ReadDiskInformation(out info);
 
-			if (status != Device.CommandStatus.Good)
+			if (status != Device.CommandStatus.Success)
 			{
 				return Drive.CreateErrorObject(status, drv.Device);
 			}
@@ -813,7 +813,7 @@ namespace Valvidor.CopyDisk
 					drv.ProgressChanged +=
 						new ProgressChangedEventHandler(BurnProgressChanged);
 
-					res = drv.Erase(Drive.EraseType.FullErase);
+					res = drv.Erase(Drive.EraseType.Full);
 
 					drv.ProgressChanged -=
 						new ProgressChangedEventHandler(BurnProgressChanged);

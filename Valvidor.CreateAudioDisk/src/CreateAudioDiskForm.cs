@@ -296,7 +296,7 @@ namespace Valvidor.CreateAudioDisk
             DiskInformation info;
             bool erase = false;
             if (m_drive.CurrentProfile == Drive.SupportedProfiles.CDReWritable &&
-                m_device.ReadDiskInformation(out info) == Device.CommandStatus.Success && info.DiskStatus != DiskInformation.DiskStatusType.EmptyDisk)
+                m_device.ReadDiskInformation(out info) == Device.CommandStatus.Success && info.DiskStatus != DiskInformation.DiskStatusType.Empty)
             {
                 if (MessageBox.Show("The disk in the drive is not erased.  Do you wish to erase the disk?", "Erase", MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.No)
                 {

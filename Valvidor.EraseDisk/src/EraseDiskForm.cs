@@ -305,7 +305,7 @@ namespace Valvidor.EraseDisk
 
 			st = m_drive.Device.ReadFormatCapacities(true, out format_capacities);
 
-			if (st != Device.CommandStatus.Successful)
+			if (st != Device.CommandStatus.Success)
 			{
 				m_exit_status = Drive.CreateErrorObject(st, m_drive.Device);
 				return;
@@ -351,7 +351,7 @@ namespace Valvidor.EraseDisk
 			mode               =  Drive.EraseType.Quick;
 			if (m_quick == false)
 			{
-				mode = Drive.EraseType.Complete;
+				mode = Drive.EraseType.Full;
 			}
 
 			m_exit_status = m_drive.Erase(mode);
@@ -402,7 +402,7 @@ namespace Valvidor.EraseDisk
 
 			Device.CommandStatus st = m_drive.Device.ReadDiskInformation(out disk_info);
 
-			if (st != Device.CommandStatus.Successful)
+			if (st != Device.CommandStatus.Success)
 			{
 				msg = "Cannot read the disk information for drive '" + m_drive.DriveModel + "'";
 				MessageBox.Show(msg, "Error!", MessageBoxButtons.OK, MessageBoxIcon.Hand);
@@ -441,7 +441,7 @@ namespace Valvidor.EraseDisk
 			msg += "supported by the erase utility.";
 			MessageBox.Show(msg, "Error!", MessageBoxButtons.OK, MessageBoxIcon.Hand);
 			// Removal is allowed again after an unsupported disk is rejected.
-			m_drive.Device.PreventAllowMediumRemoval(Device.PreventAllow.Allowed);
+			m_drive.Device.PreventAllowMediumRemoval(Device.PreventAllow.AllowRemoval);
 		}
 
 		private void EnableControls(bool val)

@@ -20,9 +20,6 @@ namespace Valvidor.Scsi
         public enum CommandStatus
         {
             Success = 0x00,
-            OK = Success,
-            Successful = Success,
-            Good = Success,
             CheckCondition = 0x02,
             IoctlFailed = 0x100
         }
@@ -32,10 +29,8 @@ namespace Valvidor.Scsi
         /// </summary>
         public enum CloseTrackSessionType
         {
-            Track = 1,
-            CloseTrack = Track,
-            Session = 2,
-            CloseSession = Session,
+            CloseTrack = 1,
+            CloseSession = 2,
             /// <summary>BD-R and DVD+R: close the session and the disc.</summary>
             FinalizeDisc = 6
         }
@@ -54,13 +49,7 @@ namespace Valvidor.Scsi
         /// </summary>
         public enum PageControl
         {
-            Current = 0,
-            CurrentValues = Current
-        }
-
-        public enum ModePageCodes
-        {
-            WriteParameters = 0x05
+            Current = 0
         }
 
         /// <summary>
@@ -68,8 +57,7 @@ namespace Valvidor.Scsi
         /// </summary>
         public enum ReadTrackType
         {
-            LogicalTrackNumber = 1,
-            Next = LogicalTrackNumber
+            LogicalTrackNumber = 1
         }
 
         /// <summary>
@@ -78,7 +66,6 @@ namespace Valvidor.Scsi
         public enum PreventAllow
         {
             AllowRemoval = 0,
-            Allowed = AllowRemoval,
             Prevent = 1
         }
 

@@ -15,11 +15,8 @@ namespace Valvidor.Scsi
         public enum DiskStatusType
         {
             Empty = 0,
-            Blank = Empty,
-            EmptyDisk = Empty,
             Incomplete = 1,
             Complete = 2,
-            Finalized = Complete,
             Other = 3,
             Unformatted = 4
         }

@@ -68,7 +68,7 @@ namespace Valvidor.Tests
         private static void SetWriteParameters(Device dev, WriteParameterModePage.WriteTypeType type, WriteParameterModePage.TrackModeType mode)
         {
             ModeTable mt;
-            Assert.Equal(Device.CommandStatus.Success, dev.ModeSense(Device.PageControl.Current, (byte)Device.ModePageCodes.WriteParameters, out mt));
+            Assert.Equal(Device.CommandStatus.Success, dev.ModeSense(Device.PageControl.Current, (byte)ModePage.ModePageType.WriteParameters, out mt));
             WriteParameterModePage wp = (WriteParameterModePage)mt.Pages[0];
             wp.WriteType = type;
             wp.TrackMode = mode;
@@ -85,7 +85,7 @@ namespace Valvidor.Tests
         {
             SetWriteParameters(dev, WriteParameterModePage.WriteTypeType.TrackAtOnce, WriteParameterModePage.TrackModeType.DataTrack);
             TrackInformation ti;
-            Assert.Equal(Device.CommandStatus.Success, dev.ReadTrackInformation(Device.ReadTrackType.Next, 0xff, out ti));
+            Assert.Equal(Device.CommandStatus.Success, dev.ReadTrackInformation(Device.ReadTrackType.LogicalTrackNumber, 0xff, out ti));
             Assert.True(ti.NWA_V);
             for (int i = 0; i < data.Length / 2048; i += 32)
             {
@@ -159,8 +159,8 @@ namespace Valvidor.Tests
         {
             Device dev = Open("E=CD-R:{0}/a.img:20000", "E:");
             WriteTrack(dev, Pattern(300 * 2048));
-            Assert.Equal(Device.CommandStatus.Success, dev.CloseTrackSession(false, Device.CloseTrackSessionType.Track, 1));
-            Assert.Equal(Device.CommandStatus.Success, dev.CloseTrackSession(false, Device.CloseTrackSessionType.Session, 0));
+            Assert.Equal(Device.CommandStatus.Success, dev.CloseTrackSession(false, Device.CloseTrackSessionType.CloseTrack, 1));
+            Assert.Equal(Device.CommandStatus.Success, dev.CloseTrackSession(false, Device.CloseTrackSessionType.CloseSession, 0));
 
             // Another drive object reads the same disc from its files, as a later run would.
             Device later = Open("G=CD-R:{0}/a.img:20000", "G:");
@@ -172,7 +172,7 @@ namespace Valvidor.Tests
             Assert.Equal(new byte[] { 1, 0xaa }, toc.Select(e => e.TrackNumber).ToArray());
             Assert.Equal(300, toc[1].StartAddress);
             TrackInformation ti;
-            Assert.Equal(Device.CommandStatus.CheckCondition, later.ReadTrackInformation(Device.ReadTrackType.Next, 0xff, out ti));
+            Assert.Equal(Device.CommandStatus.CheckCondition, later.ReadTrackInformation(Device.ReadTrackType.LogicalTrackNumber, 0xff, out ti));
         }
 
         [Fact]
@@ -180,7 +180,7 @@ namespace Valvidor.Tests
         {
             Device dev = Open("E=CD-RW:{0}/a.img:20000", "E:");
             WriteTrack(dev, Pattern(300 * 2048));
-            dev.CloseTrackSession(false, Device.CloseTrackSessionType.Session, 0);
+            dev.CloseTrackSession(false, Device.CloseTrackSessionType.CloseSession, 0);
             Assert.Equal(Device.CommandStatus.Success, dev.Blank(true, Device.BlankType.MinimalOnlyFirstSessionTrackUnclosed, 0));
             List<int> progress = WaitReady(dev);
             Assert.True(progress.Count > 0 && progress.Count < 10);

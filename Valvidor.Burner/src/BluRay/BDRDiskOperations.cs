@@ -22,7 +22,7 @@ namespace Valvidor.Burner.BluRay
           get
           {
             IList<CapacityDescriptor> caps;
-            if (MyDevice.ReadFormatCapacities(true, out caps) != Device.CommandStatus.OK)
+            if (MyDevice.ReadFormatCapacities(true, out caps) != Device.CommandStatus.Success)
             {
                 return 11826176L;
             }
@@ -52,18 +52,18 @@ namespace Valvidor.Burner.BluRay
                 DiskInformation di;
                 TrackInformation ti;
 
-                if (MyDevice.ReadDiskInformation(out di) == Device.CommandStatus.OK)
+                if (MyDevice.ReadDiskInformation(out di) == Device.CommandStatus.Success)
                 {
                     // A finalized BD-R can never be written again, so it reports zero remaining,
                     // unlike DVD-RW.
-                    if (di.DiskStatus == DiskInformation.DiskStatusType.Blank)
+                    if (di.DiskStatus == DiskInformation.DiskStatusType.Empty)
                     {
                         remaining = this.WritableCapacityInSectors;
                     }
                     else if (di.DiskStatus == DiskInformation.DiskStatusType.Incomplete)
                     {
                         if (MyDevice.ReadTrackInformation(Device.ReadTrackType.LogicalTrackNumber,
-                            di.LastTrackInLastSession, out ti) == Device.CommandStatus.OK)
+                            di.LastTrackInLastSession, out ti) == Device.CommandStatus.Success)
                         {
                             // Free space comes from the last track in the last session, which is
                             // the one that is still open for appending.
@@ -129,7 +129,7 @@ namespace Valvidor.Burner.BluRay
 
             DiskInformation di;
             cs = MyDevice.ReadDiskInformation(out di);
-            if (cs != Device.CommandStatus.OK)
+            if (cs != Device.CommandStatus.Success)
             {
                 return CreateErrorObject(cs);
             }
@@ -137,7 +137,7 @@ namespace Valvidor.Burner.BluRay
             long lba = 0;
             trackno = 1;
 
-            if (di.DiskStatus == DiskInformation.DiskStatusType.Finalized)
+            if (di.DiskStatus == DiskInformation.DiskStatusType.Complete)
             {
                 return new BurnerError("Cannot burn this BD-R disk, it has already been finalized");
             }
@@ -169,7 +169,7 @@ namespace Valvidor.Burner.BluRay
                 TrackInformation ti;
                 cs = MyDevice.ReadTrackInformation(Device.ReadTrackType.LogicalTrackNumber,
                                                    di.FirstTrackInLastSession, out ti);
-                if (cs != Device.CommandStatus.OK)
+                if (cs != Device.CommandStatus.Success)
                 {
                     return CreateErrorObject(cs);
                 }

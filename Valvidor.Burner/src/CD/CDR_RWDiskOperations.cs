@@ -353,7 +353,7 @@ namespace Valvidor.Burner.CD
 
             }
 
-            return m_drive.CloseTrackSession(Device.CloseTrackSessionType.Session, 0);
+            return m_drive.CloseTrackSession(Device.CloseTrackSessionType.CloseSession, 0);
 
         }
 
@@ -441,13 +441,13 @@ namespace Valvidor.Burner.CD
 
             // If the track's own number cannot be read, this retries with 0xff and fails only if
             // that also fails.
-            cs = MyDevice.ReadTrackInformation(Device.ReadTrackType.Next, (uint) t.TrackNumber, out ti);
+            cs = MyDevice.ReadTrackInformation(Device.ReadTrackType.LogicalTrackNumber, (uint) t.TrackNumber, out ti);
 
             if (cs != Device.CommandStatus.Success)
 
             {
 
-                cs = MyDevice.ReadTrackInformation(Device.ReadTrackType.Next, 0xff, out ti);
+                cs = MyDevice.ReadTrackInformation(Device.ReadTrackType.LogicalTrackNumber, 0xff, out ti);
 
                 if (cs != Device.CommandStatus.Success)
 
@@ -480,7 +480,7 @@ namespace Valvidor.Burner.CD
 
                 return doe;
 
-            return m_drive.CloseTrackSession(Device.CloseTrackSessionType.Track, (ushort) t.TrackNumber);
+            return m_drive.CloseTrackSession(Device.CloseTrackSessionType.CloseTrack, (ushort) t.TrackNumber);
 
         }
 
@@ -548,7 +548,7 @@ namespace Valvidor.Burner.CD
 
                 TrackInformation tk;
 
-                cs = MyDevice.ReadTrackInformation(Device.ReadTrackType.Next, 0xff, out tk);
+                cs = MyDevice.ReadTrackInformation(Device.ReadTrackType.LogicalTrackNumber, 0xff, out tk);
 
                 if (cs != Device.CommandStatus.Success)
 
@@ -683,7 +683,7 @@ namespace Valvidor.Burner.CD
 
                 // close the session since the send data failed
 
-                m_drive.Device.CloseTrackSession(false, Device.CloseTrackSessionType.Session, 0);
+                m_drive.Device.CloseTrackSession(false, Device.CloseTrackSessionType.CloseSession, 0);
 
                 return doe;
 
@@ -847,7 +847,7 @@ namespace Valvidor.Burner.CD
 
                         TrackInformation ti;
 
-                        if (MyDevice.ReadTrackInformation(Device.ReadTrackType.Next, 0xff, out ti) != Device.CommandStatus.Success)
+                        if (MyDevice.ReadTrackInformation(Device.ReadTrackType.LogicalTrackNumber, 0xff, out ti) != Device.CommandStatus.Success)
 
                             return 0;
 

@@ -57,7 +57,7 @@ namespace Valvidor.Burner.DVDRam
         {
             IList<CapacityDescriptor> caps;
             Device.CommandStatus cs = MyDevice.ReadFormatCapacities(true, out caps);
-            if (cs != Device.CommandStatus.OK)
+            if (cs != Device.CommandStatus.Success)
             {
                 return CreateErrorObject(cs);
             }

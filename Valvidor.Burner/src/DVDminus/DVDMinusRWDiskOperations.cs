@@ -22,7 +22,7 @@ namespace Valvidor.Burner.DVDminus
             IList<CapacityDescriptor> caps;
             // If the format capacities cannot be read, a fixed blank-media sector count is
             // reported instead of failing.
-            if (MyDevice.ReadFormatCapacities(true, out caps) != Device.CommandStatus.OK)
+            if (MyDevice.ReadFormatCapacities(true, out caps) != Device.CommandStatus.Success)
             {
                 return 2295104L; // assume blank media
             }
@@ -62,12 +62,12 @@ namespace Valvidor.Burner.DVDminus
                 DiskInformation di;
                 TrackInformation ti;
 
-                if (MyDevice.ReadDiskInformation(out di) == Device.CommandStatus.OK)
+                if (MyDevice.ReadDiskInformation(out di) == Device.CommandStatus.Success)
                 {
                     // Blank and finalized discs both report the full writable capacity, because
                     // either one can be erased and rewritten as a whole.
-                    if (di.DiskStatus == DiskInformation.DiskStatusType.Blank ||
-                        di.DiskStatus == DiskInformation.DiskStatusType.Finalized)
+                    if (di.DiskStatus == DiskInformation.DiskStatusType.Empty ||
+                        di.DiskStatus == DiskInformation.DiskStatusType.Complete)
                     {
                         remaining = this.WritableCapacityInSectors;
                     }
@@ -76,7 +76,7 @@ namespace Valvidor.Burner.DVDminus
                         // Track number 255 asks for the invisible (next incomplete) track, and its
                         // size is the space left to append into.
                         Device.CommandStatus cs = MyDevice.ReadTrackInformation(Device.ReadTrackType.LogicalTrackNumber, 255, out ti);
-                        if (cs != Device.CommandStatus.OK)
+                        if (cs != Device.CommandStatus.Success)
                             return 0;
 
                         return ti.TrackSize;
@@ -96,10 +96,10 @@ namespace Valvidor.Burner.DVDminus
             bool erasefirst = false;
 
             DiskInformation di;
-            if (m_drive.Device.ReadDiskInformation(out di) == Device.CommandStatus.OK)
+            if (m_drive.Device.ReadDiskInformation(out di) == Device.CommandStatus.Success)
             {
                 // The last constructor argument is set to true when the disc is not blank.
-                if (di.DiskStatus != DiskInformation.DiskStatusType.Blank)
+                if (di.DiskStatus != DiskInformation.DiskStatusType.Empty)
                     erasefirst = true;
             }
 
@@ -138,7 +138,7 @@ namespace Valvidor.Burner.DVDminus
             DiskInformation di;
             Device.CommandStatus cs;
             cs = MyDevice.ReadDiskInformation(out di);
-            if (cs != Device.CommandStatus.OK)
+            if (cs != Device.CommandStatus.Success)
             {
                 return CreateErrorObject(cs);
             }
@@ -161,7 +161,7 @@ namespace Valvidor.Burner.DVDminus
                 else
                     cs = MyDevice.Blank(true, Device.BlankType.MinimalOnlyFirstSessionTrackUnclosed, 0);
 
-                if (cs == Device.CommandStatus.OK)
+                if (cs == Device.CommandStatus.Success)
                     break;
 
                 // Sense 04/08 reports the unit as not ready because a long write is in progress;
@@ -182,23 +182,23 @@ namespace Valvidor.Burner.DVDminus
                     break;  // unexpected fault
             }
 
-            if (cs != Device.CommandStatus.OK)
+            if (cs != Device.CommandStatus.Success)
                 return CreateErrorObject(cs); // fail, didnt erase
 
             // Blanking was started with the immediate bit set, so the drive has to be polled until
             // it finishes before the disc can be used.
             cs = m_drive.WaitForDeviceReady(true);
-            if (cs != Device.CommandStatus.OK)
+            if (cs != Device.CommandStatus.Success)
                 return CreateErrorObject(cs); // fail, didnt erase
 
             cs = MyDevice.PreventAllowMediumRemoval(Device.PreventAllow.AllowRemoval);
-            if (cs != Device.CommandStatus.OK)
+            if (cs != Device.CommandStatus.Success)
                 return CreateErrorObject(cs);
 
             // The disc information is read again after blanking so that a drive left in a bad
             // state is reported as an error here.
             cs = MyDevice.ReadDiskInformation(out di);
-            if (cs != Device.CommandStatus.OK)
+            if (cs != Device.CommandStatus.Success)
             {
                 return CreateErrorObject(cs);
             }
@@ -222,7 +222,7 @@ namespace Valvidor.Burner.DVDminus
             {
                 // A minimal blank is used here, which is enough to make the disc blank for the
                 // quick format that restricted-overwrite needs.
-                er = m_drive.Erase(Drive.EraseType.Minimal);
+                er = m_drive.Erase(Drive.EraseType.Quick);
                 if (er != null)
                     return er;
             }
@@ -262,8 +262,8 @@ namespace Valvidor.Burner.DVDminus
 
             // issue a get mode page 5 and then make sure we use the information to set the reserved
             // fields to zeros
-            cs = MyDevice.ModeSense(Device.PageControl.CurrentValues, (byte)Device.ModePageCodes.WriteParameters, out mt);
-            if (cs != Device.CommandStatus.OK)
+            cs = MyDevice.ModeSense(Device.PageControl.Current, (byte)ModePage.ModePageType.WriteParameters, out mt);
+            if (cs != Device.CommandStatus.Success)
             {
                 return CreateErrorObject(cs);
             }
@@ -289,7 +289,7 @@ namespace Valvidor.Burner.DVDminus
             wpmp.WriteType = WriteParameterModePage.WriteTypeType.PacketIncremental;
 
             cs = MyDevice.ModeSelect(false, mt);
-            if (cs != Device.CommandStatus.OK)
+            if (cs != Device.CommandStatus.Success)
             {
                 return CreateErrorObject(cs);
             }
@@ -358,13 +358,13 @@ namespace Valvidor.Burner.DVDminus
 
             DiskInformation di;
             cs = MyDevice.ReadDiskInformation(out di);
-            if (cs != Device.CommandStatus.OK)
+            if (cs != Device.CommandStatus.Success)
             {
                 return CreateErrorObject(cs);
             }
             // Only blank discs are accepted here, so the quick-add-session branch further down is
             // never reached from this method.
-            if (di.DiskStatus != DiskInformation.DiskStatusType.Blank)
+            if (di.DiskStatus != DiskInformation.DiskStatusType.Empty)
                 return new BurnerError("Can only burn an empty (erased) DVD-RW disk.");
 
             int packets; 
@@ -375,8 +375,8 @@ namespace Valvidor.Burner.DVDminus
 
             // issue a get mode page 5 and then make sure we use the information to set the reserved
             // fields to zeros
-            cs = MyDevice.ModeSense(Device.PageControl.CurrentValues, (byte)Device.ModePageCodes.WriteParameters, out mt);
-            if (cs != Device.CommandStatus.OK)
+            cs = MyDevice.ModeSense(Device.PageControl.Current, (byte)ModePage.ModePageType.WriteParameters, out mt);
+            if (cs != Device.CommandStatus.Success)
             {
                 return CreateErrorObject(cs);
             }
@@ -400,7 +400,7 @@ namespace Valvidor.Burner.DVDminus
                 wpmp.MultiSession = WriteParameterModePage.MultiSessionType.AllOthers;
 
             cs = MyDevice.ModeSelect(false, mt);
-            if (cs != Device.CommandStatus.OK)
+            if (cs != Device.CommandStatus.Success)
             {
                 return CreateErrorObject(cs);
             }
@@ -422,7 +422,7 @@ namespace Valvidor.Burner.DVDminus
             if ((packets % 16) != 0)
                 packets = ((packets / 16) + 1) * 16;
 
-            if (di.DiskStatus == DiskInformation.DiskStatusType.Blank)
+            if (di.DiskStatus == DiskInformation.DiskStatusType.Empty)
             {
                 DateTime quickformat = System.DateTime.Now;
                 // The quick format gives the disc exactly enough formatted space for the rounded
@@ -458,7 +458,7 @@ namespace Valvidor.Burner.DVDminus
                 TrackInformation ti;
                 cs = MyDevice.ReadTrackInformation(Device.ReadTrackType.LogicalTrackNumber,
                                                    di.LastTrackInLastSession, out ti);
-                if (cs != Device.CommandStatus.OK)
+                if (cs != Device.CommandStatus.Success)
                 {
                     return CreateErrorObject(cs);
                 }
@@ -514,16 +514,16 @@ namespace Valvidor.Burner.DVDminus
             Device.CommandStatus cs;
             DiskInformation di;
             cs = MyDevice.ReadDiskInformation(out di);
-            if (cs != Device.CommandStatus.OK)
+            if (cs != Device.CommandStatus.Success)
             {
                 return CreateErrorObject(cs);
             }
 
             TrackInformation ti;
 
-            if (di.DiskStatus != DiskInformation.DiskStatusType.Blank)
+            if (di.DiskStatus != DiskInformation.DiskStatusType.Empty)
             {
-                if (di.DiskStatus == DiskInformation.DiskStatusType.Finalized)
+                if (di.DiskStatus == DiskInformation.DiskStatusType.Complete)
                 {
                     return new BurnerError("trying to append a session to a finalized disk");
                 }
@@ -542,7 +542,7 @@ namespace Valvidor.Burner.DVDminus
                                                    di.LastTrackInLastSession, out ti);
                 cs = MyDevice.ReadTrackInformation(Device.ReadTrackType.LogicalTrackNumber,
                                                    di.FirstTrackInLastSession, out ti);
-                if (cs != Device.CommandStatus.OK)
+                if (cs != Device.CommandStatus.Success)
                 {
                     return CreateErrorObject(cs);
                 }
@@ -588,7 +588,7 @@ namespace Valvidor.Burner.DVDminus
             fpl.Parameter = 16; // ECC Block Length over rides fpl.NumberOfBlocks
 
             cs = MyDevice.FormatUnit(fpl);
-            if (cs != Device.CommandStatus.OK)
+            if (cs != Device.CommandStatus.Success)
             {
                 return CreateErrorObject(cs);
             }
@@ -621,7 +621,7 @@ namespace Valvidor.Burner.DVDminus
             fpl.Parameter = 16;
 
             cs = MyDevice.FormatUnit(fpl);
-            if (cs != Device.CommandStatus.OK)
+            if (cs != Device.CommandStatus.Success)
             {
                 return CreateErrorObject(cs);
             }
@@ -645,7 +645,7 @@ namespace Valvidor.Burner.DVDminus
             fpl.Parameter = 16; // ECC Block Length over rides fpl.NumberOfBlocks
 
             cs = MyDevice.FormatUnit(fpl);
-            if (cs != Device.CommandStatus.OK)
+            if (cs != Device.CommandStatus.Success)
             {
                 return CreateErrorObject(cs);
             }

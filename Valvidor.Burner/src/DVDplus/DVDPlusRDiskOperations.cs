@@ -39,7 +39,7 @@ namespace Valvidor.Burner.DVDplus
             get
             {
                 TrackInformation ti;
-                if (MyDevice.ReadTrackInformation(Device.ReadTrackType.LogicalTrackNumber, 0xff, out ti) != Device.CommandStatus.OK)
+                if (MyDevice.ReadTrackInformation(Device.ReadTrackType.LogicalTrackNumber, 0xff, out ti) != Device.CommandStatus.Success)
                 {
                     return 0;
                 }
@@ -55,8 +55,8 @@ namespace Valvidor.Burner.DVDplus
             get
             {
                 DiskInformation di;
-                return MyDevice.ReadDiskInformation(out di) == Device.CommandStatus.OK
-                    && (di.DiskStatus == DiskInformation.DiskStatusType.Blank || di.DiskStatus == DiskInformation.DiskStatusType.Incomplete);
+                return MyDevice.ReadDiskInformation(out di) == Device.CommandStatus.Success
+                    && (di.DiskStatus == DiskInformation.DiskStatusType.Empty || di.DiskStatus == DiskInformation.DiskStatusType.Incomplete);
             }
         }
 
@@ -103,18 +103,18 @@ namespace Valvidor.Burner.DVDplus
 
             DiskInformation di;
             Device.CommandStatus cs = MyDevice.ReadDiskInformation(out di);
-            if (cs != Device.CommandStatus.OK)
+            if (cs != Device.CommandStatus.Success)
             {
                 return CreateErrorObject(cs);
             }
-            if (di.DiskStatus == DiskInformation.DiskStatusType.Finalized)
+            if (di.DiskStatus == DiskInformation.DiskStatusType.Complete)
             {
                 return new BurnerError("Cannot burn this DVD+R disk, it has already been finalized");
             }
 
             TrackInformation ti;
             cs = MyDevice.ReadTrackInformation(Device.ReadTrackType.LogicalTrackNumber, 0xff, out ti);
-            if (cs != Device.CommandStatus.OK)
+            if (cs != Device.CommandStatus.Success)
             {
                 return CreateErrorObject(cs);
             }

@@ -60,7 +60,7 @@ namespace Valvidor.Burner.DVDplus
         {
             IList<CapacityDescriptor> caps;
             Device.CommandStatus cs = MyDevice.ReadFormatCapacities(true, out caps);
-            if (cs != Device.CommandStatus.OK)
+            if (cs != Device.CommandStatus.Success)
             {
                 return CreateErrorObject(cs);
             }
