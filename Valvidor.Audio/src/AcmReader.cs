@@ -82,7 +82,7 @@ namespace Valvidor.Audio
 
             int cnt = 2352;
 
-            nint cbuf = (nint)0;
+            IntPtr cbuf = IntPtr.Zero;
 
             // create the converter
             if (!CreateConverter())

@@ -801,7 +801,7 @@ namespace Valvidor.BurnIso
       }
       else
       {
-        ProgressControl.Value = (long)args.ProgressPercentage;
+        ProgressControl.Value = args.ProgressPercentage;
 
         if (args.UserState is ProgressText)
         {

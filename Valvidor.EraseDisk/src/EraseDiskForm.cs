@@ -475,7 +475,7 @@ namespace Valvidor.EraseDisk
 				this.Invoke(new ProgressHandlerDelegate(UpdateProgress), new object[]{sender, args});
 				return;
 			}
-			Progress.Value = (long)args.ProgressPercentage;
+			Progress.Value = args.ProgressPercentage;
 			if (args.UserState is ProgressText)
 			{
 				ProgressText prog      = (ProgressText)args.UserState;

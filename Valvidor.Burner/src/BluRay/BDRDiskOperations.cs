@@ -147,7 +147,7 @@ namespace Valvidor.Burner.BluRay
             }
             else if (di.DiskStatus == DiskInformation.DiskStatusType.Incomplete)
             {
-                // We can check against what the drive is using (the drive profile 44h RADBRM, 43h SRM)
+                // We can check against what the drive is using (the drive profile 42h RRM, 41h SRM)
                 // against what the user selected (BDRDiskBurnOptions.Type)
                 if (m_drive.CurrentProfile == Drive.SupportedProfiles.BD_R_RANDOM_RECORDING
                     && bdropts.Type == BDRDiskBurnOptions.BurnType.SequentialRecordingMode)
