@@ -30,7 +30,7 @@ namespace Valvidor.DvdMaster
 
         private ushort m_language_code;
         private byte m_language_code_ext; // zero
-        private byte m_menu_existance_flag;
+        private byte m_menu_existence_flag;
         private uint m_language_unit_start; // from the start of VMGI_PGCI_UT
         private ushort m_number_of_menus;
         private uint m_address_of_last_byte; // to the end of last program chain
@@ -57,7 +57,7 @@ namespace Valvidor.DvdMaster
             m_language_code = ExtractUInt2(data, ref offset);
             // Kept as read and not checked to be zero.
             m_language_code_ext = data[offset++]; // zero
-            m_menu_existance_flag = data[offset++];
+            m_menu_existence_flag = data[offset++];
             m_language_unit_start = ExtractUInt4(data, ref offset);
             // Menus are parsed only when the unit's 8-byte header falls inside data. Otherwise
             // m_menus stays null and the indexer throws.
@@ -99,13 +99,13 @@ namespace Valvidor.DvdMaster
             } // get
         } // LanguageCodeExt
 
-        public byte MenuExistanceFlag
+        public byte MenuExistenceFlag
         {
             get
             {
-                return m_menu_existance_flag;
+                return m_menu_existence_flag;
             } // get
-        } // MenuExistanceFlag
+        } // MenuExistenceFlag
 
         public uint LanguageUnitStart
         {

@@ -160,7 +160,7 @@ namespace Valvidor.Burner.BluRay
                     return new BurnerError("Canont burn this BD-R disk, requesting Random burn mode on a disk already burned with Sequential mode");
                 }
 
-                doe = this.InsureDiskIsReady();
+                doe = this.EnsureDiskIsReady();
                 if (doe != null)
                     return doe;
 
@@ -263,7 +263,7 @@ namespace Valvidor.Burner.BluRay
             return m_drive.FormatUnit(fpl);
         }
 
-        private DiskOperationError InsureDiskIsReady()
+        private DiskOperationError EnsureDiskIsReady()
         {
             return null;
         }
