@@ -215,13 +215,13 @@ namespace Valvidor.Isofs
 			{
 			if(path[0] != '/')
 				{
-				string zmsg;
+				string text;
 				if(filename.Length > 0)
-					zmsg = filename + ": line " + lineno + ": ";
+					text = filename + ": line " + lineno + ": ";
 				else
-					zmsg = "-add: ";
-				zmsg += "all ISO paths must be absolute paths (begin with a '/') - '" + path + "'";
-				m_logger.LogMessage(new Valvidor.Logging.UserMessage(Valvidor.Logging.UserMessage.Category.Error,1,zmsg));
+					text = "-add: ";
+				text += "all ISO paths must be absolute paths (begin with a '/') - '" + path + "'";
+				m_logger.LogMessage(new Valvidor.Logging.UserMessage(Valvidor.Logging.UserMessage.Category.Error,1,text));
 				return null;
 				}
 			path = path.Substring(1);
@@ -242,24 +242,24 @@ namespace Valvidor.Isofs
 				DiskImageElement iter = root.Find(DiskImageElement.NameType.Local,elems[i],false);
 				if(iter == null)
 					{
-					string zmsg;
+					string text;
 					if(filename.Length > 0)
-						zmsg = filename + ": line " + lineno + ": ";
+						text = filename + ": line " + lineno + ": ";
 					else
-						zmsg = "-add: ";
-					zmsg += "an element of the path does not exist - '" + root.GetPath(DiskImageElement.NameType.Local) + "/" + elems[i] + "'";
-					m_logger.LogMessage(new Valvidor.Logging.UserMessage(Valvidor.Logging.UserMessage.Category.Error,1,zmsg));
+						text = "-add: ";
+					text += "an element of the path does not exist - '" + root.GetPath(DiskImageElement.NameType.Local) + "/" + elems[i] + "'";
+					m_logger.LogMessage(new Valvidor.Logging.UserMessage(Valvidor.Logging.UserMessage.Category.Error,1,text));
 					return null;
 					}
 				if(iter is DiskImageDirectory == false)
 					{
-					string zmsg;
+					string text;
 					if(filename.Length > 0)
-						zmsg = filename + ": line " + lineno + ": ";
+						text = filename + ": line " + lineno + ": ";
 					else
-						zmsg = "-add: ";
-					zmsg += "an element of the path is not a directory - '" + path + "'";
-					m_logger.LogMessage(new Valvidor.Logging.UserMessage(Valvidor.Logging.UserMessage.Category.Error,1,zmsg));
+						text = "-add: ";
+					text += "an element of the path is not a directory - '" + path + "'";
+					m_logger.LogMessage(new Valvidor.Logging.UserMessage(Valvidor.Logging.UserMessage.Category.Error,1,text));
 					return null;
 					}
 				++i;
@@ -380,50 +380,50 @@ namespace Valvidor.Isofs
 					}
 				catch(System.ArgumentException)
 					{
-					string zmsg = filename + ": line " + lineno;
-					zmsg += "referenced file '" + path + "' - invalid path name";
-					Valvidor.Logging.UserMessage msg = new Valvidor.Logging.UserMessage(Valvidor.Logging.UserMessage.Category.Error,1,zmsg);
+					string text = filename + ": line " + lineno;
+					text += "referenced file '" + path + "' - invalid path name";
+					Valvidor.Logging.UserMessage msg = new Valvidor.Logging.UserMessage(Valvidor.Logging.UserMessage.Category.Error,1,text);
 					m_logger.LogMessage(msg);
 					success = false;
 					}
 				catch(System.Security.SecurityException)
 					{
-					string zmsg = filename + ": line " + lineno;
-					zmsg += "referenced file '" + path + "' - access denied";
-					Valvidor.Logging.UserMessage msg = new Valvidor.Logging.UserMessage(Valvidor.Logging.UserMessage.Category.Error,1,zmsg);
+					string text = filename + ": line " + lineno;
+					text += "referenced file '" + path + "' - access denied";
+					Valvidor.Logging.UserMessage msg = new Valvidor.Logging.UserMessage(Valvidor.Logging.UserMessage.Category.Error,1,text);
 					m_logger.LogMessage(msg);
 					success = false;
 					}
 				catch(System.UnauthorizedAccessException)
 					{
-					string zmsg = filename + ": line " + lineno;
-					zmsg += "referenced file '" + path + "' - access denied";
-					Valvidor.Logging.UserMessage msg = new Valvidor.Logging.UserMessage(Valvidor.Logging.UserMessage.Category.Error,1,zmsg);
+					string text = filename + ": line " + lineno;
+					text += "referenced file '" + path + "' - access denied";
+					Valvidor.Logging.UserMessage msg = new Valvidor.Logging.UserMessage(Valvidor.Logging.UserMessage.Category.Error,1,text);
 					m_logger.LogMessage(msg);
 					success = false;
 					}
 				catch(System.IO.PathTooLongException)
 					{
-					string zmsg = filename + ": line " + lineno;
-					zmsg += "referenced file '" + path + "' - invalid path name, too long";
-					Valvidor.Logging.UserMessage msg = new Valvidor.Logging.UserMessage(Valvidor.Logging.UserMessage.Category.Error,1,zmsg);
+					string text = filename + ": line " + lineno;
+					text += "referenced file '" + path + "' - invalid path name, too long";
+					Valvidor.Logging.UserMessage msg = new Valvidor.Logging.UserMessage(Valvidor.Logging.UserMessage.Category.Error,1,text);
 					m_logger.LogMessage(msg);
 					success = false;
 					}
 				catch(System.NotSupportedException)
 					{
-					string zmsg = filename + ": line " + lineno;
-					zmsg += "referenced file '" + path + "' - invalid path name, contains invalid ':' character";
-					Valvidor.Logging.UserMessage msg = new Valvidor.Logging.UserMessage(Valvidor.Logging.UserMessage.Category.Error,1,zmsg);
+					string text = filename + ": line " + lineno;
+					text += "referenced file '" + path + "' - invalid path name, contains invalid ':' character";
+					Valvidor.Logging.UserMessage msg = new Valvidor.Logging.UserMessage(Valvidor.Logging.UserMessage.Category.Error,1,text);
 					m_logger.LogMessage(msg);
 					success = false;
 					}
 
 				if(fi.Exists == false)
 					{
-					string zmsg = filename + ": line " + lineno;
-					zmsg += "referenced file '" + path + "' - no such file or directory";
-					Valvidor.Logging.UserMessage msg = new Valvidor.Logging.UserMessage(Valvidor.Logging.UserMessage.Category.Error,1,zmsg);
+					string text = filename + ": line " + lineno;
+					text += "referenced file '" + path + "' - no such file or directory";
+					Valvidor.Logging.UserMessage msg = new Valvidor.Logging.UserMessage(Valvidor.Logging.UserMessage.Category.Error,1,text);
 					m_logger.LogMessage(msg);
 					success = false;
 					}

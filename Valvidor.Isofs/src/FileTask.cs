@@ -26,8 +26,8 @@ namespace Valvidor.Isofs
 				// every missing file is reported in one pass.
 				if(!System.IO.File.Exists(elem.FileSystemLocation))
 					{
-					string zmsg = "the file '" + elem.FileSystemLocation + "' has been removed, the ISO/UDF image cannot be created";
-					Valvidor.Logging.UserMessage msg = new Valvidor.Logging.UserMessage(Valvidor.Logging.UserMessage.Category.Error,0,zmsg);
+					string text = "the file '" + elem.FileSystemLocation + "' has been removed, the ISO/UDF image cannot be created";
+					Valvidor.Logging.UserMessage msg = new Valvidor.Logging.UserMessage(Valvidor.Logging.UserMessage.Category.Error,0,text);
 					creator.MyLogger.LogMessage(msg);
 					fOk = false;
 					}
@@ -96,25 +96,25 @@ namespace Valvidor.Isofs
 				UpdatePercent(creator,info,strm);
 				if(result != IsoWriteStream.CopyFileStatus.FileJustRight)
 					{
-					string zmsg = "";
+					string text = "";
 					string filename = elem.GetPath(DiskImageElement.NameType.Local);
 					switch(result)
 						{
 						case IsoWriteStream.CopyFileStatus.FileNotFoundSentZeros:
-							zmsg = "the file '" + filename + "' has been removed, the contents in the disk image are not valid.";
+							text = "the file '" + filename + "' has been removed, the contents in the disk image are not valid.";
 							break;
 
 						case IsoWriteStream.CopyFileStatus.FileTooLongTruncated:
-							zmsg = "the file '" + filename + "' has increased in size, the contents in the disk image have been truncated";
+							text = "the file '" + filename + "' has increased in size, the contents in the disk image have been truncated";
 							break;
 						
 						case IsoWriteStream.CopyFileStatus.FileTooShortPaddedZeros:
-							zmsg = "the file '" + filename + "' has decreased in size, the contents in the disk image have been padded.";
+							text = "the file '" + filename + "' has decreased in size, the contents in the disk image have been padded.";
 							break;
 						}
 					// A changed file is only a warning here: the image is still written, and Write
 					// always returns true.
-					Valvidor.Logging.UserMessage msg = new Valvidor.Logging.UserMessage(Valvidor.Logging.UserMessage.Category.Warning,1,zmsg);
+					Valvidor.Logging.UserMessage msg = new Valvidor.Logging.UserMessage(Valvidor.Logging.UserMessage.Category.Warning,1,text);
 					creator.MyLogger.LogMessage(msg);
 					}
 				}
