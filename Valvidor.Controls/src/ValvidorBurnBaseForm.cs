@@ -32,7 +32,7 @@ namespace Valvidor.Controls
         private static readonly UserMessage.Category[] DefaultShown = new UserMessage.Category[]
         {
             UserMessage.Category.Status,
-            UserMessage.Category.Informational,
+            UserMessage.Category.Information,
             UserMessage.Category.Warning,
             UserMessage.Category.Error
         };
@@ -70,11 +70,11 @@ namespace Valvidor.Controls
         #region Public Methods
 
         /// <summary>
-        /// Each category once; Information and Informational are one value.
+        /// Every category, in the enum's order.
         /// </summary>
         public static UserMessage.Category[] Categories
         {
-            get { return Enum.GetValues(typeof(UserMessage.Category)).Cast<UserMessage.Category>().Distinct().ToArray(); }
+            get { return Enum.GetValues(typeof(UserMessage.Category)).Cast<UserMessage.Category>().ToArray(); }
         }
 
         /// <summary>

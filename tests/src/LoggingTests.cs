@@ -34,16 +34,6 @@ namespace Valvidor.Tests
         }
 
         [Fact]
-        public void InformationAndInformationalShareOneSink()
-        {
-            Logger logger = new Logger();
-            MemorySink sink = new MemorySink();
-            logger.SetSink(UserMessage.Category.Informational, sink);
-            logger.LogMessage(new UserMessage(UserMessage.Category.Information, UserMessage.MessageCode.None, "info"));
-            Assert.Single(sink.Messages);
-        }
-
-        [Fact]
         public void MessagesFromSeveralThreadsAllArrive()
         {
             Logger logger = new Logger();

@@ -432,7 +432,7 @@ namespace Valvidor.Burner.DVDminus
                     return er;
                 TimeSpan timequickformat = System.DateTime.Now - quickformat;
                 // MyLogger is used here without the null check that Erase performs.
-                MyLogger.LogMessage(new UserMessage(UserMessage.Category.Informational,
+                MyLogger.LogMessage(new UserMessage(UserMessage.Category.Information,
                     UserMessage.MessageCode.None, "quick formatted " + packets + " sectors in "
                     + timequickformat.TotalSeconds + " seconds"));
 
@@ -451,7 +451,7 @@ namespace Valvidor.Burner.DVDminus
                 if (er != null)
                     return er;
                 TimeSpan timequickadd = System.DateTime.Now - quickadd;
-                MyLogger.LogMessage(new UserMessage(UserMessage.Category.Informational,
+                MyLogger.LogMessage(new UserMessage(UserMessage.Category.Information,
                     UserMessage.MessageCode.None, "quick formatted " + packets + " sectors in "
                     + timequickadd.TotalSeconds + " seconds"));
 
@@ -479,7 +479,7 @@ namespace Valvidor.Burner.DVDminus
             er = m_drive.SendData(dg, d, true);
             if (er != null)
             {
-                MyLogger.LogMessage(new UserMessage(UserMessage.Category.Informational,
+                MyLogger.LogMessage(new UserMessage(UserMessage.Category.Information,
                     UserMessage.MessageCode.None, "error occurred during burn, closing session"));
                 m_drive.CloseTrackSession(Device.CloseTrackSessionType.CloseSession, 0);
                 return er;
