@@ -135,8 +135,7 @@ namespace Valvidor.Scsi
         public enum DataBlockTypeType
         {
             Audio_RawData = 0,
-            Mode_1 = 8,
-            TAO_DVD_INCR_DL_DVDD2D_MODE1 = 8
+            Mode_1 = 8
         }
 
         /// <summary>
@@ -145,9 +144,7 @@ namespace Valvidor.Scsi
         public enum MultiSessionType
         {
             Final = 0,
-            AllOthers = 0,
-            Multisession = 3,
-            NotFirstNotLast = 3
+            Multisession = 3
         }
 
         /// <summary>
@@ -155,8 +152,7 @@ namespace Valvidor.Scsi
         /// </summary>
         public enum SessionFormatType
         {
-            CDDataDisk = 0x00,
-            CDDA_CDROM_XA_DVD = 0x00
+            CDDataDisk = 0x00
         }
 
         public WriteParameterModePage(byte[] data)

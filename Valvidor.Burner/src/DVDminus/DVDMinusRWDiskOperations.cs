@@ -275,14 +275,14 @@ namespace Valvidor.Burner.DVDminus
             wpmp.ParametersSavable = false;
             wpmp.BurnProof = burnProof;  // this burns ignores this bit
             wpmp.TrackMode = WriteParameterModePage.TrackModeType.IncrementalSourceImage; // ignored per SCSI-MMC
-            wpmp.SessionFormat = WriteParameterModePage.SessionFormatType.CDDA_CDROM_XA_DVD;  // ignored per SCSI-MMC for DVD
+            wpmp.SessionFormat = WriteParameterModePage.SessionFormatType.CDDataDisk;  // ignored per SCSI-MMC for DVD
 
             // The first Write Parameters Mode Page send must set the Multi-Session field correctly,
             // subsequent settings of a new mode page can set this to 0
             if (opts.IsMultiSession)
-                wpmp.MultiSession = WriteParameterModePage.MultiSessionType.NotFirstNotLast;
+                wpmp.MultiSession = WriteParameterModePage.MultiSessionType.Multisession;
             else
-                wpmp.MultiSession = WriteParameterModePage.MultiSessionType.AllOthers;
+                wpmp.MultiSession = WriteParameterModePage.MultiSessionType.Final;
 
             // Incremental packet writing lets the track stay open and be appended until it is
             // closed below.
@@ -384,8 +384,8 @@ namespace Valvidor.Burner.DVDminus
             wpmp.ParametersSavable = false;
             wpmp.BurnProof = burnProof;
             wpmp.TrackMode = WriteParameterModePage.TrackModeType.IncrementalSourceImage; // ignored per SCSI-MMC
-            wpmp.SessionFormat = WriteParameterModePage.SessionFormatType.CDDA_CDROM_XA_DVD;  // ignored per SCSI-MMC for DVD
-            wpmp.DataBlockType = WriteParameterModePage.DataBlockTypeType.TAO_DVD_INCR_DL_DVDD2D_MODE1;     
+            wpmp.SessionFormat = WriteParameterModePage.SessionFormatType.CDDataDisk;  // ignored per SCSI-MMC for DVD
+            wpmp.DataBlockType = WriteParameterModePage.DataBlockTypeType.Mode_1;     
 
             wpmp.WriteType = WriteParameterModePage.WriteTypeType.RestrictedOverwritePacketWrite; 
             // A fixed packet size of 16 sectors matches the 16-sector ECC block used for the
@@ -395,9 +395,9 @@ namespace Valvidor.Burner.DVDminus
             // The first Write Parameters Mode Page send must set the Multi-Session field correctly,
             // subsequent settings of a new mode page can set this to 0
             if (opts.IsMultiSession)
-                wpmp.MultiSession = WriteParameterModePage.MultiSessionType.NotFirstNotLast;
+                wpmp.MultiSession = WriteParameterModePage.MultiSessionType.Multisession;
             else
-                wpmp.MultiSession = WriteParameterModePage.MultiSessionType.AllOthers;
+                wpmp.MultiSession = WriteParameterModePage.MultiSessionType.Final;
 
             cs = MyDevice.ModeSelect(false, mt);
             if (cs != Device.CommandStatus.Success)
