@@ -37,7 +37,7 @@ namespace Valvidor.Isofs
 			{
 			return UDFDirectoryAndFileTask.DirectorySizeInBytes(m_dir);
 			}
-		protected override int GetContextExtentCount()
+		protected override int GetContentExtentCount()
 			{
 			return 1;
 			}

@@ -37,7 +37,7 @@ namespace Valvidor.Isofs
 			{
 			return m_file.FileSizeInBytes;
 			}
-		protected override int GetContextExtentCount()
+		protected override int GetContentExtentCount()
 			{
 			// An empty file has its zero-length data extent, but no content to describe.
 			if(m_file.FileSizeInBytes == 0)

@@ -25,7 +25,7 @@ namespace Valvidor.Isofs
 		protected abstract short GetStrategyParameter();
 		protected abstract short GetMaxEntries();
 		protected abstract long GetInformationLength();
-		protected abstract int GetContextExtentCount();
+		protected abstract int GetContentExtentCount();
 		protected abstract ExtentAd GetContentExtent(int which);
 		protected abstract short GetLinkCount();
 		protected abstract DateTime AccessDate(DiskImageCreator creator);
@@ -57,7 +57,7 @@ namespace Valvidor.Isofs
 			AddZeros(ref buff,6);
 			AddLong(ref buff,GetInformationLength());
 			long blocks = 0;
-			for(int i = 0 ; i < GetContextExtentCount() ; i++)
+			for(int i = 0 ; i < GetContentExtentCount() ; i++)
 				blocks += GetContentExtent(i).Sectors;
 			AddLong(ref buff,blocks);
 			AddDateTime(ref buff,AccessDate(creator));
@@ -68,8 +68,8 @@ namespace Valvidor.Isofs
 			AddRegid(ref buff,RegIdType.DeveloperID_1);
 			AddLong(ref buff,UniqueId);
 			AddInt(ref buff,0);
-			AddInt(ref buff,GetContextExtentCount() * 8);
-			for(int i = 0 ; i < GetContextExtentCount() ; i++)
+			AddInt(ref buff,GetContentExtentCount() * 8);
+			for(int i = 0 ; i < GetContentExtentCount() ; i++)
 				{
 				ExtentAd ad = GetContentExtent(i);
 				AddInt(ref buff,(int)ad.Bytes);
